@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class FightingEffects : MonoBehaviour
+{
+	void Start ()
+    {
+		
+	}
+	
+	void Update ()
+    {
+	
+	}
+}
