@@ -1,0 +1,193 @@
+using System.Collections.Generic;
+using CharacterAIBehaviour.OnFixedUpdate;
+using UnityEngine;
+using UnityStandardAssets.Characters.ThirdPerson;
+
+public enum AICharacterState
+{
+    Idle,
+    WalkingOnSideWalk,
+    Criminal,
+    Attack,
+    Follow,
+    FollowRun
+}
+
+public enum TacticFightAIState
+{
+    Reposition,
+    Idle,
+    PrepareToAttack,
+    GoToTarget,
+    Attack
+}
+
+/// <summary>
+/// NPC brain: runs the current state's behaviour each fixed step, then walks the character toward
+/// FollowPoint at CurrentSpeed. A seated driver drives by roads instead.
+/// </summary>
+[RequireComponent(typeof(GTAThirdPersonCharacter))]
+public class AICharacter : MonoBehaviour
+{
+    private const float _stopDistance = 0.5f;
+
+    [SerializeField]
+    private AICharacterState _startState = AICharacterState.Idle;
+
+    public float walkSpeed = 0.5f;
+    public float runSpeed = 1f;
+    public float FightIdleTime = 2f;
+    public float PreperingMeleeAttackTime = 1f;
+    public float SuperAttackProbability = 0.2f;
+    public float DamageMultiplier = 1f;
+    // Wind-up progress 0..1 of the prepared strike.
+    public float stateProgress;
+
+    public Transform FollowTarget { get; set; }
+    public Transform AttackTarget { get; set; }
+    public Vector3 FollowPoint { get; set; }
+    public float CurrentSpeed { get; set; }
+    public AICharacterState CurrentState { get; private set; }
+    public AICharacterState PreviousState { get; private set; }
+    public GTAThirdPersonCharacter TPC { get { return _tpc; } }
+
+    private GTAThirdPersonCharacter _tpc;
+    private Transform _transform;
+    private Dictionary<AICharacterState, AIBehaviour> _behaviours;
+    private DrivingByRoadsAIBehaviour _driving;
+    private bool _preperingMeleeAttackNow;
+
+    // While true the player may counter this NPC (ContrAttackTargets).
+    public bool PreperingMeleeAttackNow
+    {
+        get { return _preperingMeleeAttackNow; }
+        set
+        {
+            _preperingMeleeAttackNow = value;
+            ContrAttackTargetManager.ContrAttackTargets.Remove(_transform);
+            if (value)
+            {
+                ContrAttackTargetManager.ContrAttackTargets.Add(_transform);
+            }
+        }
+    }
+
+    private void Awake()
+    {
+        _tpc = GetComponent<GTAThirdPersonCharacter>();
+        _transform = transform;
+        _behaviours = new Dictionary<AICharacterState, AIBehaviour>();
+        CurrentState = _startState;
+    }
+
+    private void OnDisable()
+    {
+        PreperingMeleeAttackNow = false;
+    }
+
+    private void FixedUpdate()
+    {
+        CharSitInCarController sit = _tpc.SitInCarController;
+        if (sit != null && sit.Vehicle != null)
+        {
+            if (_driving == null)
+            {
+                _driving = new DrivingByRoadsAIBehaviour(this);
+            }
+            _driving.OnFixedUpdate();
+            return;
+        }
+        // A fight whose target is gone falls back like Follow does.
+        if (CurrentState == AICharacterState.Attack && AttackTarget == null)
+        {
+            ChangeState(PreviousState);
+        }
+        AIBehaviour behaviour = GetBehaviour(CurrentState);
+        if (behaviour != null)
+        {
+            behaviour.OnFixedUpdate();
+        }
+        // While it runs to a car, the car controller moves it.
+        if (_tpc.SitInCarController == null)
+        {
+            WalkToFollowPoint();
+        }
+    }
+
+    private void WalkToFollowPoint()
+    {
+        Vector3 move = FollowPoint - _transform.position;
+        move.y = 0;
+        if (move.magnitude <= _stopDistance)
+        {
+            move = Vector3.zero;
+        }
+        _tpc.Move(move.normalized * CurrentSpeed, false, false);
+    }
+
+    private AIBehaviour GetBehaviour(AICharacterState state)
+    {
+        AIBehaviour behaviour;
+        if (!_behaviours.TryGetValue(state, out behaviour))
+        {
+            behaviour = CreateBehaviour(state);
+            _behaviours[state] = behaviour;
+        }
+        return behaviour;
+    }
+
+    private AIBehaviour CreateBehaviour(AICharacterState state)
+    {
+        switch (state)
+        {
+            case AICharacterState.WalkingOnSideWalk:
+                return new WalkingOnSideWalkAIBehaviour(this);
+            case AICharacterState.Criminal:
+                return new CriminalNeutralStateAIBehaviour(this);
+            case AICharacterState.Attack:
+                return new TacticFightStateAIBehaviour(this);
+            case AICharacterState.Follow:
+            case AICharacterState.FollowRun:
+                return new FollowTargetAIBehaviour(this);
+        }
+        // Idle has no behaviour: the character stands.
+        return null;
+    }
+
+    public void ChangeState(AICharacterState state)
+    {
+        if (state == CurrentState)
+        {
+            return;
+        }
+        PreviousState = CurrentState;
+        CurrentState = state;
+        FollowPoint = _transform.position;
+        PreperingMeleeAttackNow = false;
+        // A new fight starts from Reposition.
+        if (state == AICharacterState.Attack)
+        {
+            ((TacticFightStateAIBehaviour)GetBehaviour(state)).ResetState();
+        }
+    }
+
+    public void Attack(Transform target)
+    {
+        AttackTarget = target;
+        // The player's fight controller lists the attacker, so the tactic fight has a current enemy.
+        if (target.GetComponent<FightningController>())
+        {
+            FightningController.Instance.AddEnemy(_tpc);
+        }
+        ChangeState(AICharacterState.Attack);
+    }
+
+    // Faces the target and plays the strike once; no damage is dealt.
+    public void FakeAttack(Transform target)
+    {
+        Vector3 lookPoint = target.position;
+        lookPoint.y = _transform.position.y;
+        _transform.LookAt(lookPoint);
+        GetComponent<Animator>().Play("FightingAttack", 0, 0);
+    }
+}

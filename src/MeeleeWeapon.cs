@@ -1,0 +1,15 @@
+/// <summary>
+/// A hand weapon (fists, knife): its attack is the owner's melee strike.
+/// </summary>
+public class MeeleeWeapon : Weapon
+{
+    public override void StartAttack(float strength)
+    {
+        Owner.MeleeAttack(strength, null, false);
+    }
+
+    public override void StopAttack()
+    {
+        Owner.StopMeleeAttack();
+    }
+}

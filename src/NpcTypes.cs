@@ -1,0 +1,9 @@
+namespace NpcTypes
+{
+    public enum NpcType
+    {
+        footPassangers,
+        criminals,
+        enemies
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Kinds of UI particles in ParticlesAsset.
+/// </summary>
+public enum ParticlesType
+{
+    Coins,
+    Health,
+    Energy
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Kind of a UIManagebleElement.
+/// </summary>
+public enum UIElementType
+{
+    button,
+    joystick,
+    panel
+}

@@ -1,0 +1,16 @@
+/// <summary>
+/// The UI panel GTAUIManager shows.
+/// </summary>
+public enum UIPanelState
+{
+    move,
+    fight,
+    inCar,
+    universal,
+    character,
+    bck,
+    missionComplete,
+    missionAccept,
+    fly,
+    mapWindow
+}
