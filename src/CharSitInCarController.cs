@@ -44,6 +44,7 @@ public class CharSitInCarController : MonoBehaviour
     {
         if (CurState != CharState.runToCar)
         {
+            FollowSeat();
             return;
         }
         GTAThirdPersonCharacter character = GetComponent<GTAThirdPersonCharacter>();
@@ -69,11 +70,24 @@ public class CharSitInCarController : MonoBehaviour
         CurState = CharState.sitting;
         GetComponent<Rigidbody>().isKinematic = true;
         GetComponent<Collider>().enabled = false;
-        transform.SetParent(CurrentCar.DriverSeatPlace);
-        transform.localPosition = Vector3.zero;
-        transform.localRotation = Quaternion.identity;
+        FollowSeat();
         CurrentCar.HumanDriver = transform;
         Vehicle = _car.GetComponent<GTAVehicleAdapter>();
+    }
+
+    private void LateUpdate()
+    {
+        if (CurState == CharState.sitting)
+        {
+            FollowSeat();
+        }
+    }
+
+    // The character stays a root of its own (the follow camera reads its root) and rides on the seat.
+    private void FollowSeat()
+    {
+        transform.position = CurrentCar.DriverSeatPlace.position;
+        transform.rotation = CurrentCar.DriverSeatPlace.rotation;
     }
 
     public void GetOut(bool immediately)
@@ -81,7 +95,6 @@ public class CharSitInCarController : MonoBehaviour
         if (CurState == CharState.sitting)
         {
             Transform seat = CurrentCar.DriverSeatPlace;
-            transform.SetParent(null);
             transform.position = seat.position - seat.right * _getOutDistance;
             transform.rotation = Quaternion.Euler(0f, seat.eulerAngles.y, 0f);
             Rigidbody body = GetComponent<Rigidbody>();
@@ -98,6 +111,8 @@ public class CharSitInCarController : MonoBehaviour
             Vehicle.VerticalAxis = 0;
             Vehicle.BrakeAxis = 0;
         }
+        // Off at once, so it no longer holds the character on the seat this frame.
+        enabled = false;
         Destroy(this);
     }
 }

@@ -72,14 +72,17 @@ namespace UnityEngine
                 if (!m._destroyed && m._started && m.isActiveAndEnabled) Send(m, message);
         }
 
+        // Objects made by a Start start in the same pass, before the next physics step.
         static void Starts()
         {
+            bool any = false;
             foreach (MonoBehaviour m in Live())
             {
                 if (m._started || m._destroyed || !m._awoken || !m.isActiveAndEnabled) continue;
-                m._started = true;
+                m._started = any = true;
                 if (Send(m, "Start") is IEnumerator e) StartCoroutine(m, e);
             }
+            if (any) Starts();
         }
 
         static void Frame()
