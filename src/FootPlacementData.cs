@@ -1,7 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Ground contact of one foot, from a ray under it each fixed step.
+/// Ground contact of one foot, from a ray cast down from above it each fixed step: OnGraund within
+/// _contactDistance over the ground, InAir higher, BeforeContact when the ray meets the ground
+/// before it reaches the foot (the foot has sunk in).
 /// </summary>
 public class FootPlacementData : MonoBehaviour
 {
@@ -12,10 +14,10 @@ public class FootPlacementData : MonoBehaviour
         OnGraund
     }
 
-    [SerializeField] private float _contactDistance = 0.05f;
-    [SerializeField] private float _beforeContactDistance = 0.3f;
-    // The ray starts this much above the foot, so ground just under the sole is still found.
-    [SerializeField] private float _rayOffset = 0.2f;
+    // The foot bone sits this much over the sole when standing.
+    [SerializeField] private float _contactDistance = 0.1f;
+    // The ray starts this far above the foot and reaches as far below it.
+    [SerializeField] private float _rayOffset = 0.5f;
 
     public OnGraundState onGraund;
     private float _groundDistance = float.MaxValue;
@@ -24,22 +26,22 @@ public class FootPlacementData : MonoBehaviour
     {
         RaycastHit hit;
         _groundDistance = float.MaxValue;
-        if (Physics.Raycast(transform.position + Vector3.up * _rayOffset, Vector3.down, out hit, _rayOffset + _beforeContactDistance))
+        if (Physics.Raycast(transform.position + Vector3.up * _rayOffset, Vector3.down, out hit, _rayOffset * 2))
             _groundDistance = hit.distance - _rayOffset;
 
-        if (_groundDistance <= _contactDistance)
-            onGraund = OnGraundState.OnGraund;
-        else if (_groundDistance <= _beforeContactDistance)
+        if (_groundDistance < 0)
             onGraund = OnGraundState.BeforeContact;
+        else if (_groundDistance <= _contactDistance)
+            onGraund = OnGraundState.OnGraund;
         else
             onGraund = OnGraundState.InAir;
     }
 
     /// <summary>
-    /// 1 on the ground, falling to 0 at _beforeContactDistance above it.
+    /// 1 on the ground, falling to 0 at _rayOffset above it.
     /// </summary>
     public float GetCurrentFootWeight()
     {
-        return 1f - Mathf.Clamp01((_groundDistance - _contactDistance) / (_beforeContactDistance - _contactDistance));
+        return 1f - Mathf.Clamp01((_groundDistance - _contactDistance) / (_rayOffset - _contactDistance));
     }
 }
