@@ -11,7 +11,6 @@ public class CharLife : DestroyableObject
     public static List<CharLife> charlifes = new List<CharLife>();
 
     [SerializeField] private float _stunTime = 3f;
-    [SerializeField] private float _bodyLifeTime = 10f;
 
     public float LastDamageTime { get; private set; } = -100f;
 
@@ -64,14 +63,11 @@ public class CharLife : DestroyableObject
     }
 
     /// <summary>
-    /// Death: raises OnNPCDied, drops the body and removes it after _bodyLifeTime.
+    /// Death: raises OnNPCDied, then the character is destroyed.
     /// </summary>
     public override void DestroyObject()
     {
         NPCEventMaster.Instance.NPCDied(this);
-        RagdollHelper ragdoll = GetComponent<RagdollHelper>();
-        if (ragdoll)
-            ragdoll.ragdolled = true;
-        Destroy(gameObject, _bodyLifeTime);
+        base.DestroyObject();
     }
 }

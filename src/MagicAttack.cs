@@ -172,6 +172,7 @@ public class MagicAttack : RangedWeapon
         if (!targetCharacterCharLife)
         {
             magicBall.Throw(transform.root.forward, _speedMagicBall, transform.root, _magicBallLifeTime);
+            magicBall = null;
             return;
         }
 
