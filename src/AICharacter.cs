@@ -30,6 +30,8 @@ public enum TacticFightAIState
 public class AICharacter : MonoBehaviour
 {
     private const float _stopDistance = 0.5f;
+    // Reach of a strike at a target other than the player.
+    private const float _strikeDistance = 1.5f;
 
     [SerializeField]
     private AICharacterState _startState = AICharacterState.Idle;
@@ -52,10 +54,12 @@ public class AICharacter : MonoBehaviour
     public GTAThirdPersonCharacter TPC { get { return _tpc; } }
 
     private GTAThirdPersonCharacter _tpc;
+    private CharLife _life;
     private Transform _transform;
     private Dictionary<AICharacterState, AIBehaviour> _behaviours;
     private DrivingByRoadsAIBehaviour _driving;
     private bool _preperingMeleeAttackNow;
+    private bool _tacticFight;
 
     // While true the player may counter this NPC (ContrAttackTargets).
     public bool PreperingMeleeAttackNow
@@ -75,6 +79,7 @@ public class AICharacter : MonoBehaviour
     private void Awake()
     {
         _tpc = GetComponent<GTAThirdPersonCharacter>();
+        _life = GetComponent<CharLife>();
         _transform = transform;
         _behaviours = new Dictionary<AICharacterState, AIBehaviour>();
         CurrentState = _startState;
@@ -87,6 +92,12 @@ public class AICharacter : MonoBehaviour
 
     private void FixedUpdate()
     {
+        // The dead do nothing more.
+        if (_life && _life.CurrentHealth <= 0)
+        {
+            enabled = false;
+            return;
+        }
         CharSitInCarController sit = _tpc.SitInCarController;
         if (sit != null && sit.Vehicle != null)
         {
@@ -102,10 +113,18 @@ public class AICharacter : MonoBehaviour
         {
             ChangeState(PreviousState);
         }
-        AIBehaviour behaviour = GetBehaviour(CurrentState);
-        if (behaviour != null)
+        // The tactic fight is against the player; any other target is run at and struck.
+        if (CurrentState == AICharacterState.Attack && !_tacticFight)
         {
-            behaviour.OnFixedUpdate();
+            StrikeTarget();
+        }
+        else
+        {
+            AIBehaviour behaviour = GetBehaviour(CurrentState);
+            if (behaviour != null)
+            {
+                behaviour.OnFixedUpdate();
+            }
         }
         // While it runs to a car, the car controller moves it.
         if (_tpc.SitInCarController == null)
@@ -123,6 +142,16 @@ public class AICharacter : MonoBehaviour
             move = Vector3.zero;
         }
         _tpc.Move(move.normalized * CurrentSpeed, false, false);
+    }
+
+    private void StrikeTarget()
+    {
+        FollowPoint = AttackTarget.position;
+        CurrentSpeed = runSpeed;
+        if (Vector3.Distance(_transform.position, AttackTarget.position) <= _strikeDistance)
+        {
+            _tpc.MeleeAttack(DamageMultiplier, AttackTarget, false);
+        }
     }
 
     private AIBehaviour GetBehaviour(AICharacterState state)
@@ -160,7 +189,11 @@ public class AICharacter : MonoBehaviour
         {
             return;
         }
-        PreviousState = CurrentState;
+        // Follow and fight fall back to PreviousState when their target is gone, so they are never it.
+        if (CurrentState != AICharacterState.Attack && CurrentState != AICharacterState.Follow && CurrentState != AICharacterState.FollowRun)
+        {
+            PreviousState = CurrentState;
+        }
         CurrentState = state;
         FollowPoint = _transform.position;
         PreperingMeleeAttackNow = false;
@@ -173,12 +206,14 @@ public class AICharacter : MonoBehaviour
 
     public void Attack(Transform target)
     {
-        AttackTarget = target;
-        // The player's fight controller lists the attacker, so the tactic fight has a current enemy.
-        if (target.GetComponent<FightningController>())
+        // The player's fight controller must list the attacker, so the tactic fight has a current enemy.
+        bool player = target.GetComponent<FightningController>();
+        if (player && !FightningController.Instance.AddEnemy(_tpc))
         {
-            FightningController.Instance.AddEnemy(_tpc);
+            return;
         }
+        _tacticFight = player;
+        AttackTarget = target;
         ChangeState(AICharacterState.Attack);
     }
 
