@@ -51,7 +51,7 @@ public class UIParticlesManager : MonoBehaviour
 
         particles.Play(true);
 
-        Destroy(particles, particles.main.duration);
+        Destroy(particles.gameObject, particles.main.duration);
     }
 
     /// <summary>
