@@ -62,8 +62,8 @@ public class CharSitInCarController : MonoBehaviour
 
     private void Seat()
     {
-        // Whoever sits there already gets out.
-        if (CurrentCar.HumanDriver != null)
+        // Whoever else sits there already gets out.
+        if (CurrentCar.HumanDriver != null && CurrentCar.HumanDriver != transform)
         {
             CurrentCar.HumanDriver.GetComponent<GTAThirdPersonCharacter>().SitInCar(null, false);
         }
@@ -114,5 +114,14 @@ public class CharSitInCarController : MonoBehaviour
         // Off at once, so it no longer holds the character on the seat this frame.
         enabled = false;
         Destroy(this);
+    }
+
+    // Destroyed from outside while seated (a run cancelled on the step it seated): it gets out.
+    private void OnDestroy()
+    {
+        if (CurrentCar && CurrentCar.HumanDriver == transform)
+        {
+            GetOut(true);
+        }
     }
 }

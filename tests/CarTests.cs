@@ -111,6 +111,26 @@ public class CarTests : SceneTest
     }
 
     [Fact]
+    public void MovingOnTheStepThePlayerReachesTheDoorLeavesHimFreeToGetInAgain()
+    {
+        GTAThirdPersonCharacter player = PlayerBesideCar(out Transform car);
+        CarSeatsSystem seats = car.GetComponentInChildren<CarSeatsSystem>();
+        Press("Submit");
+        // Runs until the next step reaches the door (within 1 m on the ground), then moves on it.
+        Vector3 d;
+        while ((d = seats.DriverDoor.transform.position - player.transform.position).x * d.x + d.z * d.z > 1)
+            PlayerLoop.Step(0.02f);
+        Axes(0.25f, 0);
+        PlayerLoop.Step(0.02f);
+        Axes(0, 0);
+        Assert.False(player.GetComponent<Rigidbody>().isKinematic);
+        Assert.Null(seats.HumanDriver);
+        Press("Submit");
+        PlayerLoop.Step(1);
+        Assert.Equal(CharSitInCarController.CharState.sitting, player.SitInCarController.CurState);
+    }
+
+    [Fact]
     public void ThePromptOffersAStillCarNotAMovingOrRacingOneAScriptedOneFirstAndNoneWhileCarrying()
     {
         GTAThirdPersonCharacter player = PlayerBesideCar(out Transform car);
