@@ -42,6 +42,12 @@ public class CharSitInCarController : MonoBehaviour
 
     private void FixedUpdate()
     {
+        // The seat system is gone (a burnt car): the character gets out at once.
+        if (!CurrentCar)
+        {
+            GetOut(true);
+            return;
+        }
         if (CurState != CharState.runToCar)
         {
             FollowSeat();

@@ -180,6 +180,20 @@ public class CarTests : SceneTest
     }
 
     [Fact]
+    public void APlayerWhoGetsBackIntoABurntCarIsPutOutWhenItsSeatsGo()
+    {
+        GTAThirdPersonCharacter player = PlayerBesideCar(out Transform car);
+        CarLife life = car.GetComponent<CarLife>();
+        life.TakeDamage(life.CurrentHealth);
+        Press("Submit");
+        PlayerLoop.Step(1);
+        Assert.NotNull(player.SitInCarController);
+        PlayerLoop.Step(1.1f);
+        Assert.Null(player.SitInCarController);
+        Assert.False(player.GetComponent<Rigidbody>().isKinematic);
+    }
+
+    [Fact]
     public void CollisionDamageIsRelativeSpeedTimesOtherMassOrHalfOwnSpeedWithSparksOverFive()
     {
         DemoScene.Ground();
