@@ -37,6 +37,7 @@ public class MainCharTransformToCar : MonoBehaviour
                 Destroy(_carTransform.gameObject);
 
             Instantiate(_effectPrefub, this.transform.position, this.transform.rotation);
+            enabled = false;
         }
     }
 

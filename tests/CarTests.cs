@@ -355,7 +355,7 @@ public class CarTests : SceneTest
     }
 
     [Fact]
-    public void TransformingIntoACarSeatsTheCharacterAndLeavingSetsItsId()
+    public void TransformingIntoACarSeatsTheCharacterAndLeavingSetsItsIdOnce()
     {
         DemoScene.Ground();
         DemoScene.Ui();
@@ -377,7 +377,8 @@ public class CarTests : SceneTest
         PlayerLoop.Step(0.02f);
         Assert.Equal(2, MainCharacter.StaticParams.CharID);
         Assert.True(car == null);
-        Assert.True(Object.FindObjectsOfType<ParticleSystem>().Length > 1);
+        PlayerLoop.Step(1);
+        Assert.Equal(2, Object.FindObjectsOfType<ParticleSystem>().Length);
         AssertNoExceptions();
     }
 }
