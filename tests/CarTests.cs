@@ -260,6 +260,19 @@ public class CarTests : SceneTest
     }
 
     [Fact]
+    public void TrafficCarsStandOnTheirWheelsAndKeepFullHealth()
+    {
+        DemoScene.Ground();
+        DemoScene.Player(new Vector3(-8, 0, 0));
+        DemoScene.CameraRig(new Vector3(-8, 2, -3));
+        DemoScene.Traffic(Prefab());
+        PlayerLoop.Step(10);
+        CarLife[] cars = Object.FindObjectsOfType<CarLife>();
+        Assert.True(cars.Length > 2);
+        Assert.All(cars, car => Assert.Equal(100, car.CurrentHealth));
+    }
+
+    [Fact]
     public void SitNpcDriverSeatsARandomOrExactNpcKeepsADriverAndClosesTheFrontDoors()
     {
         DemoScene.Ground();

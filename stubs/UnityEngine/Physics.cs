@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics, kept plain: colliders as world bounds (spheres as spheres), rays and
 // overlaps over enabled colliders, bodies moved by their velocity and gravity that stop on top of a
-// static collider, and trigger and collision messages when colliders start (or keep) touching.
+// static collider, and trigger and collision messages when colliders start (or keep) touching; a car
+// stands on its wheels, so the ground under it sends it none.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -281,7 +282,7 @@ namespace UnityEngine
                     if (ra == rb && ra != null) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     bool dynamic = ra != null && (trigger || !ra.isKinematic) || rb != null && (trigger || !rb.isKinematic);
-                    if (!dynamic || !Touch(a, b)) continue;
+                    if (!dynamic || !Touch(a, b) || !trigger && (OnWheels(a, b) || OnWheels(b, a))) continue;
                     now.Add((a, b));
                     bool enter = !_touching.Contains((a, b));
                     if (trigger)
@@ -314,6 +315,12 @@ namespace UnityEngine
             foreach (Rigidbody rb in bodies)
                 if (!rb.isKinematic && !rb._destroyed) Rest(rb, colliders, dt);
         }
+
+        // A car (RCC_CarControllerV3) stands on its wheels: static ground under its body, no higher
+        // than the wheels reach, sends the body no collision.
+        static bool OnWheels(Collider car, Collider ground) =>
+            ground.attachedRigidbody == null && car.attachedRigidbody != null && car.attachedRigidbody.GetComponent<RCC_CarControllerV3>() != null
+            && ground.bounds.max.y <= car.bounds.min.y + 0.3f;
 
         static bool Touch(Collider a, Collider b)
         {
