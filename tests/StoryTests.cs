@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityStandardAssets.Characters.ThirdPerson;
 using UnityStandardAssets.CrossPlatformInput;
@@ -48,6 +49,9 @@ public class StoryTests : SceneTest
         return talk;
     }
 
+    // Presses the window's Next button.
+    static void Click(TalkingUI ui) => ui.GetComponentInChildren<Button>().OnPointerClick(new PointerEventData());
+
     static bool Frames(Transform speaker)
     {
         Transform cam = Camera.main.transform;
@@ -85,12 +89,12 @@ public class StoryTests : SceneTest
         PlayerLoop.Step(1f);
         Assert.Equal("Not enough money", text.text);
 
-        ui.NextStepButton();
+        Click(ui);
         Assert.True(Frames(player.transform));
         PlayerLoop.Step(1f);
         Assert.Equal("Life extract", text.text);
 
-        ui.NextStepButton();
+        Click(ui);
         PlayerLoop.Step(0.02f);
         Assert.True(ui == null);
         Assert.Same(playerController, player.GetComponent<Animator>().runtimeAnimatorController);
@@ -110,18 +114,20 @@ public class StoryTests : SceneTest
         AICharacter[] actors = Object.FindObjectsOfType<AICharacter>();
         var shown = new List<string>();
         talk.OnNextStep.AddListener(step => shown.Add(step.message));
-        GameObject player = DemoScene.Player(Vector3.zero);
-        PlayerLoop.Step(0.2f);
+        GameObject player = DemoScene.Player(new Vector3(0, 0, -5));
+        CrossPlatformInputManager.SetAxis("Vertical", 1);
+        PlayerLoop.Step(2f);
+        CrossPlatformInputManager.SetAxis("Vertical", 0);
         Assert.True(Frames(actors[1].transform));
         TalkingUI ui = Object.FindObjectOfType<TalkingUI>();
-        ui.NextStepButton();
+        Click(ui);
         Assert.True(Frames(player.transform));
-        ui.NextStepButton();
+        Click(ui);
         Assert.True(Frames(actors[0].transform));
         PlayerLoop.Step(0.02f);
         Assert.True(ui != null);
 
-        ui.NextStepButton();
+        Click(ui);
         PlayerLoop.Step(0.02f);
         Assert.Equal(new[] { "a", "b", "c" }, shown);
         Assert.True(ui == null && talk == null && actors[0] == null && actors[1] == null);

@@ -2,6 +2,7 @@
 // Outline, layout components) and the event-system types; nothing is drawn.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -12,14 +13,29 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase { }
 
+    /// <summary>A listener saved with the event (as set in the inspector): target and method name.</summary>
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string methodName;
+    }
+
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         readonly List<UnityAction> _calls = new List<UnityAction>();
+        [SerializeField] List<PersistentCall> _persistentCalls = new List<PersistentCall>();
         public void AddListener(UnityAction call) => _calls.Add(call);
         public void RemoveListener(UnityAction call) => _calls.Remove(call);
         public void RemoveAllListeners() => _calls.Clear();
-        public void Invoke() { foreach (UnityAction c in _calls.ToArray()) c(); }
+        // Saved listeners first (a destroyed target is skipped), then the ones added at run time.
+        public void Invoke()
+        {
+            foreach (PersistentCall p in _persistentCalls.ToArray())
+                if (p.target) p.target.GetType().GetMethod(p.methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(p.target, null);
+            foreach (UnityAction c in _calls.ToArray()) c();
+        }
     }
 
     [Serializable]
