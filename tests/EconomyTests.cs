@@ -212,17 +212,18 @@ public class EconomyTests : SceneTest
     public void AmmoIsBoughtFromTheSavedBalanceThatIsShownAndSaved()
     {
         PlayerPrefs.SetInt("balance", 250);
+        PlayerPrefs.SetInt("patronsCount", 20);
         Text text = new GameObject("Balance", typeof(Text), typeof(Balance)).GetComponent<Text>();
-        PatronsText.patronsCount = 0;
+        Text counter = new GameObject("Patrons", typeof(Text), typeof(PatronsText)).GetComponent<Text>();
         PlayerLoop.Step(0.04f);
-        Assert.Equal("250", text.text);
+        Assert.Equal(("250", "20"), (text.text, counter.text));
         BayPatrons bay = new GameObject("Bay").AddComponent<BayPatrons>();
         bay.OnClick();
         PlayerLoop.Step(0.5f);
-        Assert.Equal(("150", 150, 100), (text.text, PlayerPrefs.GetInt("balance"), PatronsText.patronsCount));
+        Assert.Equal(("150", 150, "120", 120), (text.text, PlayerPrefs.GetInt("balance"), counter.text, PlayerPrefs.GetInt("patronsCount")));
         Balance.balance = 50;
         bay.OnClick();
-        Assert.Equal((50, 100), (Balance.balance, PatronsText.patronsCount));
+        Assert.Equal((50, 120), (Balance.balance, PatronsText.patronsCount));
     }
 
     [Fact]
