@@ -144,7 +144,7 @@ public class EconomyTests : SceneTest
     }
 
     [Fact]
-    public void ShopSellsForGoldUpToTheExactPriceAndCloses()
+    public void ShopSellsForGoldUpToTheExactPriceClosesAndWhatWasBoughtIsKept()
     {
         Scene();
         AchievementsManager.AddGold(500);
@@ -165,6 +165,12 @@ public class EconomyTests : SceneTest
         close.magaz = new GameObject("Shop").transform;
         close.ClickBtn();
         Assert.False(close.magaz.gameObject.activeSelf);
+
+        // The next start: a new player has what was bought.
+        Object.Destroy(_player);
+        PlayerLoop.Step(0.02f);
+        CharInventory next = DemoScene.Player(Vector3.zero).GetComponent<CharInventory>();
+        Assert.Equal((1, 1), (next.AidKit, next.EnergyDrink));
         AssertNoExceptions();
     }
 
