@@ -70,11 +70,11 @@ public class AllyHealPlayer : MonoBehaviour
         ParticleSystem ps = Instantiate(_particleInHand, bone.position, _particleInHand.transform.rotation, bone);
         // Both effects are parented to bones so they move with the hands and chest, and are
         // removed after one cycle.
-        Destroy(ps, ps.main.duration);
+        Destroy(ps.gameObject, ps.main.duration);
 
         Transform bone2 = _playerCharLife.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Chest);
         ParticleSystem ps2 = Instantiate(_healParticles, bone2.position, _healParticles.transform.rotation, bone2);
-        Destroy(ps2, ps2.main.duration);
+        Destroy(ps2.gameObject, ps2.main.duration);
 
         AudioSource.PlayClipAtPoint(_healSound, _playerCharLife.transform.position, MSound.volume);
     }

@@ -363,7 +363,7 @@ public class EconomyTests : SceneTest
     }
 
     [Fact]
-    public void AllyHealsTheLowPlayerAfterItsCooldownOnTheAnimationEvent()
+    public void AllyHealsTheLowPlayerAfterItsCooldownOnTheAnimationEventAndItsEffectsGo()
     {
         Scene();
         GameObject ally = DemoScene.Root("Ally", new Vector3(-6, 0, 0));
@@ -384,6 +384,9 @@ public class EconomyTests : SceneTest
         heal.Heal();
         Assert.Equal(60f, _life.CurrentHealth);
         Assert.False(_tpc.TPCState is StunState);
+        Assert.NotNull(GameObject.Find("Effect(Clone)"));
+        PlayerLoop.Step(5.02f);
+        Assert.Null(GameObject.Find("Effect(Clone)"));
         AssertNoExceptions();
     }
 }
