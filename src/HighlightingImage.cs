@@ -9,7 +9,7 @@ public class HighlightingImage : MonoBehaviour
     float _time = 0f;
     private NicerOutline _nicerOutline;
     float _imageFlashingFrequency = 10f;
-    private void Awake()
+    private void OnEnable()
     {
         _nicerOutline = gameObject.AddComponent<UnityEngine.UI.Extensions.NicerOutline>();
         _nicerOutline.effectColor = new Color(0f, 1f, 0f, 1.0f);

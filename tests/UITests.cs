@@ -147,7 +147,7 @@ public class UITests : SceneTest
     }
 
     [Fact]
-    public void HighlightingAndJumpingPulseUntilStoppedThenRestore()
+    public void HighlightingAndJumpingPulseUntilStoppedThenRestoreAndOutlineSurvivesAPanelSwitch()
     {
         DemoScene.Ui();
         GameObject quest = Button(UIElement.questButton);
@@ -156,6 +156,15 @@ public class UITests : SceneTest
         Assert.Equal(1f, quest.GetComponent<NicerOutline>().effectColor.a);
         PlayerLoop.Step(0.3f);
         Assert.True(quest.GetComponent<NicerOutline>().effectColor.a < 0.01f);
+        // The fight panel hides the move panel's button; back on the move panel it is outlined again.
+        GameObject car = Button(UIElement.carEnterButton);
+        Manager.StartHighlightingUIElement(UIElement.carEnterButton);
+        Manager.UIType = UIPanelState.fight;
+        PlayerLoop.Step(0.02f);
+        Assert.False(car.activeInHierarchy);
+        Manager.UIType = UIPanelState.move;
+        PlayerLoop.Step(0.02f);
+        Assert.NotNull(car.GetComponent<NicerOutline>());
         Manager.StopHighlightingUIElement(UIElement.questButton);
         UIManagebleElement aids = Manager.UIElementToButton(UIElement.aids);
         aids.StartJumping(1.5f, true);
