@@ -230,7 +230,7 @@ public class PlayerTests : SceneTest
     }
 
     [Fact]
-    public void FeetGroundContactDrivesGravityAndFootIK()
+    public void FeetGroundContactDrivesGravityAndFootIKThatLetsGoOffTheStep()
     {
         GTAThirdPersonCharacter tpc = Scene();
         GameObject body = DemoScene.Root("Body", new Vector3(3, 1, 0));
@@ -260,6 +260,12 @@ public class PlayerTests : SceneTest
         Assert.Equal(1f, tpc.M_Animator.GetIKPositionWeight(AvatarIKGoal.LeftFoot));
         Assert.Equal(0.26f, tpc.M_Animator.GetIKPosition(AvatarIKGoal.LeftFoot).y, 2);
         Assert.Equal(0f, tpc.M_Animator.GetIKPositionWeight(AvatarIKGoal.RightFoot));
+        // Walked 4 m off the step, the foot is no longer pinned to it.
+        SetAxis("Vertical", 1);
+        PlayerLoop.Step(0.8f);
+        SetAxis("Vertical", 0);
+        PlayerLoop.Step(0.02f);
+        Assert.Equal(0f, tpc.M_Animator.GetIKPositionWeight(AvatarIKGoal.LeftFoot));
         AssertNoExceptions();
     }
 

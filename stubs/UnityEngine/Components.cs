@@ -106,9 +106,12 @@ namespace UnityEngine
         public void SetLookAtPosition(Vector3 position) { }
         public void SetLookAtWeight(float weight) { }
 
-        // After Update, as Unity's animation pass: root motion, then the IK pass.
+        // After Update, as Unity's animation pass: root motion, then the IK pass, which starts from
+        // the animated pose (no goals, zero weights).
         internal void EngineUpdate()
         {
+            _ikPositions.Clear();
+            _ikWeights.Clear();
             foreach (MonoBehaviour m in gameObject.GetComponents<MonoBehaviour>())
             {
                 if (!m.isActiveAndEnabled) continue;
