@@ -45,6 +45,7 @@ namespace UnityEngine
             Input.Reset();
             UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.Reset();
             PlayerPrefs.DeleteAll();
+            MediatorUnityAnalytics.Events.Clear();
             AI.NavMesh.Reset();
             Physics.Reset();
             Resources.Reset();
