@@ -8,8 +8,8 @@ public class MeeleeWeapon : Weapon
         Owner.MeleeAttack(strength, null, false);
     }
 
+    // Releasing does not cut the strike short: it ends by its own time.
     public override void StopAttack()
     {
-        Owner.StopMeleeAttack();
     }
 }

@@ -53,17 +53,31 @@ public class FightTests : SceneTest
         FightningController fight = FightningController.Instance;
         fight.OnChangeComboIndex += combos.Add;
         PlayerLoop.Step(0.1f);
-        Press("Fire1");
+        Press("Fire1", 0.5f);
         Assert.Equal(90, enemy.CurrentHealth);
         Assert.Same(enemy.GetComponent<GTAThirdPersonCharacter>(), fight.CurrentEnemy);
         Assert.Contains(fight.CurrentEnemy, fight.Enemies);
         Press("Fire2"); // below the maximum: nothing
-        Press("Fire1");
-        Press("Fire1");
+        Press("Fire1", 0.5f);
+        Press("Fire1", 0.5f);
         Press("Fire2");
         Assert.Equal(new[] { 10f, 10f, 10f, 15f }, damage);
         Assert.Equal(new[] { 1, 2, 3, 0 }, combos);
         AssertNoExceptions();
+    }
+
+    [Fact]
+    public void AFireOneTapIsOneStrikeThatEndsByItsOwnTime()
+    {
+        GameObject player = Scene();
+        PlayerLoop.Step(0.6f);
+        // Listed by the next 1 s check of the fight controller, while the strike lasts.
+        CharLife enemy = Life(Enemy(-8, 0.9f));
+        var combos = new List<int>();
+        FightningController.Instance.OnChangeComboIndex += combos.Add;
+        Press("Fire1", 2f);
+        Assert.Equal(90, enemy.CurrentHealth);
+        Assert.Equal(new[] { 1 }, combos);
     }
 
     [Fact]
@@ -149,11 +163,11 @@ public class FightTests : SceneTest
         Assert.Equal(new[] { 1, 0 }, combos);
 
         // Under 2 Stamina one hit taken resets the combo; from 2 the second does.
-        Press("Fire1");
+        Press("Fire1", 0.5f);
         Life(player).TakeDamage(5, enemy, 0);
         Assert.Equal(0, fight.ComboIndex);
         CharacterParameters.Stamina = 2;
-        Press("Fire1");
+        Press("Fire1", 0.5f);
         Life(player).TakeDamage(5, enemy, 0);
         Assert.Equal(1, fight.ComboIndex);
         Life(player).TakeDamage(5, enemy, 0);
@@ -164,7 +178,7 @@ public class FightTests : SceneTest
         combos.Clear();
         for (int i = 0; i < 3; i++)
         {
-            Press("Fire1");
+            Press("Fire1", 0.5f);
         }
         Assert.Equal(new[] { 1, 2 }, combos);
     }
@@ -185,10 +199,10 @@ public class FightTests : SceneTest
         Func<bool[]> shown = () => Array.ConvertAll(images, i => i.gameObject.activeSelf);
         PlayerLoop.Step(0.1f);
         Assert.Equal(new bool[5], shown());
-        Press("Fire1");
-        Press("Fire1");
+        Press("Fire1", 0.5f);
+        Press("Fire1", 0.5f);
         Assert.Equal(new[] { true, true, false, false, false }, shown());
-        Press("Fire1");
+        Press("Fire1", 0.5f);
         Assert.Equal(new[] { true, true, true, true, false }, shown());
 
         player.GetComponent<SuperAttack>().Activate();
