@@ -394,6 +394,7 @@ public class FightningController : MonoBehaviour
 			if (_enemies[i] == null)
 			{
 				_enemies.RemoveAt(i);
+				i--;
 				continue;
 			}
 
@@ -407,9 +408,8 @@ public class FightningController : MonoBehaviour
 					}
 				}
 				
-				// RemoveAt here does not decrement i, so the next element is skipped until the
-				// next check.
 				_enemies.RemoveAt(i);
+				i--;
 			}
 		}
 

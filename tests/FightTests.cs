@@ -149,6 +149,23 @@ public class FightTests : SceneTest
     }
 
     [Fact]
+    public void TwoEnemiesLeavingTogetherLeaveTheListOnTheSameCheck()
+    {
+        Scene();
+        FightningController fight = FightningController.Instance;
+        PlayerLoop.Step(0.1f);
+        GTAThirdPersonCharacter a = Enemy(-8, 20), b = Enemy(-6, 25);
+        fight.AddEnemy(a);
+        fight.AddEnemy(b);
+        PlayerLoop.Step(1f);
+        Assert.Equal(2, fight.Enemies.Count);
+        a.transform.position = b.transform.position = new Vector3(-8, 0, 40);
+        PlayerLoop.Step(1f);
+        Assert.Empty(fight.Enemies);
+        Assert.Equal(MusicType.LevelBackground, MMusic.Instance.CurrentClip);
+    }
+
+    [Fact]
     public void ComboResetsFiveSecondsAfterTheLastHitOrOnHitsTaken()
     {
         GameObject player = Scene();
