@@ -81,6 +81,22 @@ public class FightTests : SceneTest
     }
 
     [Fact]
+    public void APlainStrikeAfterAHeavyOneIsNotHeavy()
+    {
+        Animator animator = Scene().GetComponent<Animator>();
+        Enemy(-8, 0.8f);
+        PlayerLoop.Step(0.1f);
+        for (int i = 0; i < 3; i++)
+        {
+            Press("Fire1", 0.5f);
+        }
+        Press("Fire2", 0.5f);
+        Assert.True(animator.GetBool("SuperAttack"));
+        Press("Fire1");
+        Assert.False(animator.GetBool("SuperAttack"));
+    }
+
+    [Fact]
     public void FireOneWalksToAFartherEnemyOnceItIsListed()
     {
         GameObject player = Scene();

@@ -263,8 +263,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
             melleAttackInProgress = true;
             _meleeTimer = _meleeAttackTime;
             M_Animator.SetBool("Attack", true);
-            if (super)
-                M_Animator.SetBool("SuperAttack", true);
+            M_Animator.SetBool("SuperAttack", super);
             // A strike reaches only a target within _meleeReach.
             if (!life || Vector3.Distance(life.transform.position, transform.position) > _meleeReach)
                 return;
