@@ -88,6 +88,7 @@ public class AICharacter : MonoBehaviour
     private void OnDisable()
     {
         PreperingMeleeAttackNow = false;
+        StopWeapon();
     }
 
     private void FixedUpdate()
@@ -146,11 +147,60 @@ public class AICharacter : MonoBehaviour
 
     private void StrikeTarget()
     {
+        RangedWeapon gun = LoadedGun();
+        if (gun)
+        {
+            ShootTarget(gun);
+            return;
+        }
         FollowPoint = AttackTarget.position;
         CurrentSpeed = runSpeed;
         if (Vector3.Distance(_transform.position, AttackTarget.position) <= _strikeDistance)
         {
             _tpc.MeleeAttack(DamageMultiplier, AttackTarget, false);
+        }
+    }
+
+    // Within the gun's range it stands and fires at the target, else it runs closer.
+    private void ShootTarget(RangedWeapon gun)
+    {
+        _tpc.currentWeapon = gun;
+        _tpc.AimTargetPos = AttackTarget.position;
+        bool inRange = Vector3.Distance(_transform.position, AttackTarget.position) <= gun.Range;
+        FollowPoint = inRange ? _transform.position : AttackTarget.position;
+        CurrentSpeed = runSpeed;
+        if (inRange)
+        {
+            gun.StartAttack(_tpc.strangthParam);
+        }
+        else
+        {
+            gun.StopAttack();
+        }
+    }
+
+    // A gun of the inventory with ammo, else null.
+    private RangedWeapon LoadedGun()
+    {
+        Inventory inventory = GetComponent<Inventory>();
+        if (inventory)
+        {
+            foreach (Weapon weapon in inventory.Weapons)
+            {
+                if (weapon is RangedWeapon && weapon.WeaponAmmo > 0)
+                {
+                    return (RangedWeapon)weapon;
+                }
+            }
+        }
+        return null;
+    }
+
+    private void StopWeapon()
+    {
+        if (_tpc.currentWeapon)
+        {
+            _tpc.currentWeapon.StopAttack();
         }
     }
 
@@ -197,6 +247,7 @@ public class AICharacter : MonoBehaviour
         CurrentState = state;
         FollowPoint = _transform.position;
         PreperingMeleeAttackNow = false;
+        StopWeapon();
         // A new fight starts from Reposition.
         if (state == AICharacterState.Attack)
         {

@@ -13,6 +13,8 @@ public class RangedWeapon : Weapon
     private float _strength;
     private float _nextShotTime;
 
+    public float Range { get { return _range; } }
+
     public override void StartAttack(float strength)
     {
         _attacking = true;

@@ -216,6 +216,25 @@ public class AITests : SceneTest
     }
 
     [Fact]
+    public void CriminalWithAShotgunShootsACitizenDriving15mAway()
+    {
+        DemoScene.Ground();
+        AICharacter criminal = Npc("Criminal", new Vector3(-8, 0, 0));
+        RangedWeapon shotgun = DemoScene.Child(criminal.gameObject, "Shotgun", new Vector3(0, 1.2f, 0.3f)).AddComponent<RangedWeapon>();
+        shotgun.id = Weapon.WeaponID.shotgun;
+        shotgun.WeaponAmmo = 15;
+        // Seated just before the criminal's search at 10 s.
+        PlayerLoop.Step(9.8f);
+        AICharacter driver = Npc("Citizen", criminal.transform.position + new Vector3(4, 0, 14));
+        GameObject car = Car(driver.transform.position);
+        driver.TPC.SitInCar(car.transform, true);
+        PlayerLoop.Step(1);
+        Assert.Same(driver.transform, criminal.AttackTarget);
+        Assert.True(shotgun.WeaponAmmo < 15);
+        Assert.True(car.GetComponent<CarLife>().CurrentHealth < 90 || driver.GetComponent<CharLife>().CurrentHealth < 100);
+    }
+
+    [Fact]
     public void FollowerWalksOrRunsToItsTargetAndReturnsWhenItIsGone()
     {
         DemoScene.Ground();
