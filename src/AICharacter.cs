@@ -102,6 +102,16 @@ public class AICharacter : MonoBehaviour
         CharSitInCarController sit = _tpc.SitInCarController;
         if (sit != null && sit.Vehicle != null)
         {
+            // The state's behaviour runs while seated too; a fight gets it out of the car.
+            if (CurrentState != AICharacterState.Attack)
+            {
+                RunBehaviour();
+            }
+            if (CurrentState == AICharacterState.Attack)
+            {
+                _tpc.SitInCar(null, false);
+                return;
+            }
             if (_driving == null)
             {
                 _driving = new DrivingByRoadsAIBehaviour(this);
@@ -121,11 +131,7 @@ public class AICharacter : MonoBehaviour
         }
         else
         {
-            AIBehaviour behaviour = GetBehaviour(CurrentState);
-            if (behaviour != null)
-            {
-                behaviour.OnFixedUpdate();
-            }
+            RunBehaviour();
         }
         // While it runs to a car, the car controller moves it.
         if (_tpc.SitInCarController == null)
@@ -201,6 +207,15 @@ public class AICharacter : MonoBehaviour
         if (_tpc.currentWeapon)
         {
             _tpc.currentWeapon.StopAttack();
+        }
+    }
+
+    private void RunBehaviour()
+    {
+        AIBehaviour behaviour = GetBehaviour(CurrentState);
+        if (behaviour != null)
+        {
+            behaviour.OnFixedUpdate();
         }
     }
 

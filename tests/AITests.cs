@@ -235,6 +235,18 @@ public class AITests : SceneTest
     }
 
     [Fact]
+    public void CriminalDrivingGetsOutToAttackThePlayer10mAway()
+    {
+        GameObject player = Player(new Vector3(-8, 0, 0));
+        AICharacter criminal = Npc("Criminal", new Vector3(-2, 0, 8));
+        criminal.TPC.SitInCar(Car(new Vector3(-2, 0, 8)).transform, true);
+        PlayerLoop.Step(1);
+        Assert.Null(criminal.TPC.SitInCarController);
+        Assert.Equal(AICharacterState.Attack, criminal.CurrentState);
+        Assert.Same(player.transform, criminal.AttackTarget);
+    }
+
+    [Fact]
     public void FollowerWalksOrRunsToItsTargetAndReturnsWhenItIsGone()
     {
         DemoScene.Ground();
