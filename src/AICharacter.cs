@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using CharacterAIBehaviour.OnFixedUpdate;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityStandardAssets.Characters.ThirdPerson;
 
 public enum AICharacterState
@@ -24,9 +25,10 @@ public enum TacticFightAIState
 
 /// <summary>
 /// NPC brain: runs the current state's behaviour each fixed step, then walks the character toward
-/// FollowPoint at CurrentSpeed. A seated driver drives by roads instead.
+/// FollowPoint at CurrentSpeed along the NavMesh path in its agent's areas. A seated driver drives by
+/// roads instead.
 /// </summary>
-[RequireComponent(typeof(GTAThirdPersonCharacter))]
+[RequireComponent(typeof(GTAThirdPersonCharacter), typeof(NavMeshAgent))]
 public class AICharacter : MonoBehaviour
 {
     private const float _stopDistance = 0.5f;
@@ -56,6 +58,7 @@ public class AICharacter : MonoBehaviour
     private GTAThirdPersonCharacter _tpc;
     private CharLife _life;
     private Transform _transform;
+    private NavMeshAgent _agent;
     private Dictionary<AICharacterState, AIBehaviour> _behaviours;
     private DrivingByRoadsAIBehaviour _driving;
     private bool _preperingMeleeAttackNow;
@@ -81,6 +84,10 @@ public class AICharacter : MonoBehaviour
         _tpc = GetComponent<GTAThirdPersonCharacter>();
         _life = GetComponent<CharLife>();
         _transform = transform;
+        // The agent only computes paths; the character's own Move drives the transform.
+        _agent = GetComponent<NavMeshAgent>();
+        _agent.updatePosition = false;
+        _agent.updateRotation = false;
         _behaviours = new Dictionary<AICharacterState, AIBehaviour>();
         CurrentState = _startState;
     }
@@ -147,6 +154,16 @@ public class AICharacter : MonoBehaviour
         if (move.magnitude <= _stopDistance)
         {
             move = Vector3.zero;
+        }
+        else
+        {
+            // As the player's MoveToPoint: along the path, straight off the NavMesh or without one.
+            _agent.nextPosition = _transform.position;
+            if (_agent.isOnNavMesh && _agent.SetDestination(FollowPoint))
+            {
+                move = _agent.desiredVelocity;
+                move.y = 0;
+            }
         }
         _tpc.Move(move.normalized * CurrentSpeed, false, false);
     }

@@ -301,6 +301,24 @@ public class AITests : SceneTest
     }
 
     [Fact]
+    public void CitizensKeepToTheSidewalksAndFollowTheirCorners()
+    {
+        DemoScene.Ground();
+        // A side street off the left sidewalk makes two corners.
+        NavMesh.AddArea(new Vector3(-21, 0, 0), new Vector3(20, 0, 6), DemoScene.SidewalkArea);
+        AICharacter[] citizens = { Npc("Citizen", new Vector3(-8, 0, 10)), Npc("Citizen", new Vector3(-8, 0, -10)) };
+        NavMeshHit hit;
+        for (int frame = 0; frame < 3000; frame++)
+        {
+            PlayerLoop.Step(0.02f);
+            foreach (AICharacter citizen in citizens)
+            {
+                Assert.True(NavMesh.SamplePosition(citizen.transform.position, out hit, 0.5f, 1 << DemoScene.SidewalkArea));
+            }
+        }
+    }
+
+    [Fact]
     public void FakeAttackFacesItsTargetWithoutDamageAndMachineGunModeStaysOn()
     {
         DemoScene.Ground();

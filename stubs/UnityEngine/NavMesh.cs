@@ -107,7 +107,10 @@ namespace UnityEngine.AI
             a.box.min.x <= b.box.max.x + Eps && b.box.min.x <= a.box.max.x + Eps &&
             a.box.min.z <= b.box.max.z + Eps && b.box.min.z <= a.box.max.z + Eps && Math.Abs(a.Y - b.Y) < 1;
 
-        /// <summary>Corners from source to target through the touching areas of the mask.</summary>
+        /// <summary>
+        /// Corners from source to target through the touching areas of the mask; when the target is
+        /// not reachable, a partial path to the reachable point nearest to it, as the engine gives.
+        /// </summary>
         public static bool CalculatePath(Vector3 source, Vector3 target, int areaMask, NavMeshPath path)
         {
             path.ClearCorners();
@@ -124,7 +127,8 @@ namespace UnityEngine.AI
                 foreach (Area b in areas)
                     if (!previous.ContainsKey(b) && Touching(a, b)) { previous[b] = a; queue.Enqueue(b); }
             }
-            if (!previous.ContainsKey(to)) return false;
+            bool partial = !previous.ContainsKey(to);
+            if (partial) to = previous.Keys.OrderBy(a => Vector3.Distance(a.Clamp(target), target)).First();
             var chain = new List<Area>();
             for (Area a = to; a != null; a = previous[a]) chain.Insert(0, a);
             var corners = new List<Vector3> { from.Clamp(source) };
@@ -139,7 +143,7 @@ namespace UnityEngine.AI
             }
             corners.Add(to.Clamp(target));
             path.corners = corners.ToArray();
-            path.status = NavMeshPathStatus.PathComplete;
+            path.status = partial ? NavMeshPathStatus.PathPartial : NavMeshPathStatus.PathComplete;
             return true;
         }
 
