@@ -69,7 +69,7 @@ public class FightTests : SceneTest
     [Fact]
     public void AFireOneTapIsOneStrikeThatEndsByItsOwnTime()
     {
-        GameObject player = Scene();
+        Scene();
         PlayerLoop.Step(0.6f);
         // Listed by the next 1 s check of the fight controller, while the strike lasts.
         CharLife enemy = Life(Enemy(-8, 0.9f));
