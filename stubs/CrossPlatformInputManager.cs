@@ -11,12 +11,9 @@ namespace UnityStandardAssets.CrossPlatformInput
         static readonly ButtonStates<string> _buttons = new ButtonStates<string>();
 
         public static float GetAxis(string name) => _axes.TryGetValue(name, out float v) ? v : 0;
-        public static float GetAxisRaw(string name) => GetAxis(name);
-        public static bool GetButton(string name) => _buttons.Held(name);
         public static bool GetButtonDown(string name) => _buttons.Down(name);
         public static bool GetButtonUp(string name) => _buttons.Up(name);
         public static void SetAxis(string name, float value) => _axes[name] = value;
-        public static void SetAxisZero(string name) => _axes[name] = 0;
         public static void SetButtonDown(string name) => _buttons.Set(name, true);
         public static void SetButtonUp(string name) => _buttons.Set(name, false);
 

@@ -16,22 +16,17 @@ namespace UnityEngine
     public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
 
     public class RuntimeAnimatorController : Object { }
-    public class Avatar : Object { }
 
     public struct AnimatorStateInfo
     {
         internal string state;
-        public float normalizedTime;
-        public float length => 1;
         public bool IsName(string name) => state == name || state != null && state.EndsWith("." + name);
-        public bool IsTag(string tag) => false;
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public class Animator : Behaviour
@@ -56,13 +51,9 @@ namespace UnityEngine
         readonly Dictionary<AvatarIKGoal, Vector3> _ikPositions = new Dictionary<AvatarIKGoal, Vector3>();
         readonly Dictionary<AvatarIKGoal, float> _ikWeights = new Dictionary<AvatarIKGoal, float>();
         public RuntimeAnimatorController runtimeAnimatorController;
-        public Avatar avatar;
         public bool applyRootMotion;
-        public float speed = 1;
-        public bool isHuman => true;
         public Vector3 deltaPosition => Vector3.zero;
         public Quaternion deltaRotation => Quaternion.identity;
-        public int layerCount => 3;
 
         T Get<T>(string name) => _params.TryGetValue(name, out object v) && v is T t ? t : default(T);
         public void SetBool(string name, bool value) => _params[name] = value;
@@ -70,16 +61,11 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => _params[name] = value;
         public int GetInteger(string name) => Get<int>(name);
         public void SetFloat(string name, float value) => _params[name] = value;
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) => _params[name] = value;
         public float GetFloat(string name) => Get<float>(name);
         // No state machine consumes triggers here: a trigger stays set until reset.
         public void SetTrigger(string name) => _params[name] = true;
-        public void ResetTrigger(string name) => _params[name] = false;
-        public void SetLayerWeight(int layer, float weight) { }
-        public float GetLayerWeight(int layer) => 1;
 
         public void Play(string stateName, int layer = -1, float normalizedTime = 0) => _states[Math.Max(layer, 0)] = stateName;
-        public void CrossFade(string stateName, float duration, int layer = -1) => Play(stateName, layer);
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) =>
             new AnimatorStateInfo { state = _states.TryGetValue(layer, out string s) ? s : null };
 
@@ -100,11 +86,6 @@ namespace UnityEngine
         public void SetIKPosition(AvatarIKGoal goal, Vector3 position) => _ikPositions[goal] = position;
         public float GetIKPositionWeight(AvatarIKGoal goal) => _ikWeights.TryGetValue(goal, out float w) ? w : 0;
         public void SetIKPositionWeight(AvatarIKGoal goal, float weight) => _ikWeights[goal] = weight;
-        public Quaternion GetIKRotation(AvatarIKGoal goal) => GetBoneTransform(Bone(goal)).rotation;
-        public void SetIKRotation(AvatarIKGoal goal, Quaternion rotation) { }
-        public void SetIKRotationWeight(AvatarIKGoal goal, float weight) { }
-        public void SetLookAtPosition(Vector3 position) { }
-        public void SetLookAtWeight(float weight) { }
 
         // After Update, as Unity's animation pass: root motion, then the IK pass, which starts from
         // the animated pose (no goals, zero weights).
@@ -124,11 +105,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000;
         public float aspect => (float)Screen.width / Screen.height;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 
@@ -143,21 +120,13 @@ namespace UnityEngine
             Vector3 v = WorldToViewportPoint(p);
             return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
         }
-        public Ray ViewportPointToRay(Vector3 v)
-        {
-            float t = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-            return new Ray(transform.position, transform.TransformDirection(new Vector3((v.x * 2 - 1) * t * aspect, (v.y * 2 - 1) * t, 1)));
-        }
-        public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(new Vector3(p.x / Screen.width, p.y / Screen.height, 0));
-        public Vector3 ScreenToWorldPoint(Vector3 p) { Ray r = ScreenPointToRay(p); return r.origin + r.direction * p.z; }
     }
 
     public class Texture : Object { public int width, height; }
     public class Texture2D : Texture { public Texture2D(int width, int height) { this.width = width; this.height = height; } }
-    public class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
-    public class Sprite : Object { public Texture2D texture; }
-    public class Mesh : Object { }
-    public class AudioClip : Object { public float length; }
+    public class Shader : Object { }
+    public class Sprite : Object { }
+    public class AudioClip : Object { }
 
     public class Material : Object
     {
@@ -166,25 +135,20 @@ namespace UnityEngine
         public Shader shader;
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { name = source.name; mainTexture = source.mainTexture; color = source.color; shader = source.shader; }
-        public void SetColor(string property, Color value) { if (property == "_Color") color = value; }
-        public Color GetColor(string property) => color;
-        public void SetFloat(string property, float value) { }
     }
 
-    public class MeshFilter : Component { public Mesh mesh, sharedMesh; }
+    public class MeshFilter : Component { }
 
     public class Renderer : Component
     {
         public bool enabled = true;
         [SerializeField] Material[] m_Materials = new Material[0];
         bool _instanced;
-        public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
         public Material sharedMaterial
         {
             get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
             set { m_Materials = new[] { value }; _instanced = false; }
         }
-        public Material[] sharedMaterials { get { return m_Materials; } set { m_Materials = value; _instanced = false; } }
         // As in Unity, reading material gives this renderer its own copy of the shared one.
         public Material material
         {
@@ -195,24 +159,16 @@ namespace UnityEngine
             }
             set { sharedMaterial = value; _instanced = true; }
         }
-        public Material[] materials { get { return m_Materials; } set { m_Materials = value; } }
     }
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float volume = 1;
-        public float pitch = 1;
         public bool loop;
-        public bool playOnAwake = true;
-        public bool mute;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; }
-        public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
-        public void PlayOneShot(AudioClip c, float volumeScale = 1) { }
         public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume = 1) { }
     }
 
@@ -220,16 +176,8 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public int sortingOrder;
-        public bool overrideSorting;
-        public Camera worldCamera;
     }
 
-    public sealed class CanvasGroup : Behaviour
-    {
-        public float alpha = 1;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
-    }
 
     public class ParticleSystem : Component
     {
@@ -240,27 +188,14 @@ namespace UnityEngine
             public Color startColor;
         }
 
-        public struct MinMaxCurve
-        {
-            public float constant;
-            public MinMaxCurve(float constant) { this.constant = constant; }
-            public static implicit operator MinMaxCurve(float v) => new MinMaxCurve(v);
-        }
-
         public struct MainModule
         {
             readonly ParticleSystem _ps;
             internal MainModule(ParticleSystem ps) { _ps = ps; }
-            public float duration { get { return _ps.duration; } set { _ps.duration = value; } }
-            public bool loop { get { return _ps.loop; } set { _ps.loop = value; } }
-            public MinMaxCurve startLifetime { get { return _ps.startLifetime; } set { _ps.startLifetime = value.constant; } }
-            public MinMaxCurve startSpeed { get { return _ps.startSpeed; } set { _ps.startSpeed = value.constant; } }
-            public int maxParticles { get { return _ps.maxParticles; } set { _ps.maxParticles = value; } }
-            public bool playOnAwake { get { return _ps.playOnAwake; } set { _ps.playOnAwake = value; } }
+            public float duration => _ps.duration;
         }
 
         public float duration = 5;
-        public bool loop;
         public float startLifetime = 5;
         public float startSpeed = 5;
         public int maxParticles = 1000;
@@ -282,8 +217,6 @@ namespace UnityEngine
                 ps.Emit(ps.burstCount);
             }
         }
-        public void Stop(bool withChildren = true) { foreach (var ps in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }) ps.isPlaying = false; }
-        public void Clear(bool withChildren = true) => _live.Clear();
         public void Emit(int count)
         {
             for (int i = 0; i < count && _live.Count < maxParticles; i++)

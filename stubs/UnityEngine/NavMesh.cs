@@ -154,9 +154,6 @@ namespace UnityEngine.AI
     {
         public float speed = 3.5f;
         public float stoppingDistance;
-        public float angularSpeed = 120;
-        public float acceleration = 8;
-        public float radius = 0.5f;
         public bool updatePosition = true;
         public bool updateRotation = true;
         public bool isStopped;
@@ -169,8 +166,6 @@ namespace UnityEngine.AI
         public Vector3 nextPosition { get { return _next ?? transform.position; } set { _next = value; } }
         public bool isOnNavMesh => NavMesh.OnMesh(nextPosition);
         public bool hasPath => _path.corners.Length > 0;
-        public NavMeshPath path => _path;
-        public Vector3 velocity => desiredVelocity;
         public float remainingDistance
         {
             get
@@ -188,7 +183,6 @@ namespace UnityEngine.AI
             return NavMesh.CalculatePath(nextPosition, target, areaMask, _path);
         }
 
-        public void ResetPath() => _path.ClearCorners();
         public bool Warp(Vector3 position) { _next = position; _path.ClearCorners(); return true; }
 
         /// <summary>Toward the next corner at speed, zero within the stopping distance of the destination.</summary>

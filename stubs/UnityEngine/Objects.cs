@@ -31,7 +31,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => Cloner.Clone(original, null, false, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => Cloner.Clone(original, parent, worldPositionStays, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Cloner.Clone(original, null, true, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Cloner.Clone(original, parent, true, position, rotation);
 
@@ -41,11 +40,9 @@ namespace UnityEngine
             if (obj) PlayerLoop.QueueDestroy(obj, t);
         }
         public static void DestroyImmediate(Object obj) { if (obj) PlayerLoop.DestroyNow(obj); }
-        public static void DontDestroyOnLoad(Object obj) { }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-        public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
         public static Object[] FindObjectsOfType(Type type)
         {
             var result = new List<Object>();
@@ -93,7 +90,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && (_transform._parent == null || _transform._parent._go.activeInHierarchy);
-        public bool isStatic { get; set; }
 
         public void SetActive(bool value)
         {
@@ -138,9 +134,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (Component c in _components) if (c is T t) return t; return default(T); }
         public Component GetComponent(Type type) => _components.FirstOrDefault(type.IsInstanceOfType);
-        public Component GetComponent(string type) => _components.FirstOrDefault(c => c.GetType().Name == type);
         public T[] GetComponents<T>() => _components.OfType<T>().ToArray();
-        public Component[] GetComponents(Type type) => _components.Where(type.IsInstanceOfType).ToArray();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
@@ -171,7 +165,6 @@ namespace UnityEngine
         public static GameObject Find(string name) => PlayerLoop.Objects.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject FindGameObjectWithTag(string tag) => PlayerLoop.Objects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => PlayerLoop.Objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
@@ -190,11 +183,6 @@ namespace UnityEngine
             return go;
         }
 
-        public void SendMessage(string method, object value = null)
-        {
-            foreach (MonoBehaviour m in _components.OfType<MonoBehaviour>().ToArray())
-                PlayerLoop.Send(m, method, value == null ? new object[0] : new[] { value });
-        }
     }
 
     public class Component : Object
@@ -212,14 +200,11 @@ namespace UnityEngine
         public T GetComponent<T>() => _go.GetComponent<T>();
         public Component GetComponent(Type type) => _go.GetComponent(type);
         public T[] GetComponents<T>() => _go.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => _go.GetComponentInChildren<T>(includeInactive);
         public T GetComponentInChildren<T>() => _go.GetComponentInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => _go.GetComponentsInChildren<T>(false);
         public T GetComponentInParent<T>() => _go.GetComponentInParent<T>();
         public T GetComponentInParent<T>(bool includeInactive) => _go.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => _go.GetComponentsInParent<T>(includeInactive);
-        public void SendMessage(string method, object value = null) => _go.SendMessage(method, value);
     }
 
     public class Behaviour : Component
@@ -246,24 +231,17 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool _started;
-        public bool useGUILayout { get; set; }
         internal override void DoAwake() => PlayerLoop.Send(this, "Awake");
         internal override void DoEnable() => PlayerLoop.Send(this, "OnEnable");
         internal override void DoDisable() => PlayerLoop.Send(this, "OnDisable");
 
         public Coroutine StartCoroutine(IEnumerator routine) => PlayerLoop.StartCoroutine(this, routine);
-        public Coroutine StartCoroutine(string methodName) =>
-            StartCoroutine((IEnumerator)PlayerLoop.Send(this, methodName, new object[0]));
         public void StopCoroutine(IEnumerator routine) => PlayerLoop.StopCoroutines(c => c.owner == this && c.routine == routine);
         public void StopCoroutine(Coroutine routine) => PlayerLoop.StopCoroutines(c => c == routine);
         public void StopAllCoroutines() => PlayerLoop.StopCoroutines(c => c.owner == this);
 
         public void Invoke(string methodName, float time) => PlayerLoop.AddInvoke(this, methodName, time, -1);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => PlayerLoop.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => PlayerLoop.Invokes.RemoveAll(i => i.target == this);
-        public void CancelInvoke(string methodName) => PlayerLoop.Invokes.RemoveAll(i => i.target == this && i.method == methodName);
-        public bool IsInvoking(string methodName) => PlayerLoop.Invokes.Exists(i => i.target == this && i.method == methodName);
-        public bool IsInvoking() => PlayerLoop.Invokes.Exists(i => i.target == this);
 
         public static void print(object message) => Debug.Log(message);
     }
@@ -307,36 +285,12 @@ namespace UnityEngine
         public bool MoveNext() => keepWaiting;
         public void Reset() { }
     }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float _until;
-        public WaitForSecondsRealtime(float time) { _until = Time.unscaledTime + time; }
-        public override bool keepWaiting => Time.unscaledTime < _until;
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> _p;
-        public WaitUntil(Func<bool> predicate) { _p = predicate; }
-        public override bool keepWaiting => !_p();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _p;
-        public WaitWhile(Func<bool> predicate) { _p = predicate; }
-        public override bool keepWaiting => _p();
-    }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute(int minLines = 3, int maxLines = 3) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName, int order = 0) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
     [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
@@ -364,9 +318,5 @@ namespace UnityEngine.Internal
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene { public string name; public int buildIndex; }
-    public static class SceneManager
-    {
-        public static Scene GetActiveScene() => new Scene { name = "Scene", buildIndex = 0 };
-    }
+    public struct Scene { }
 }

@@ -141,7 +141,6 @@ namespace UnityEngine
             return _methods[key] = m;
         }
 
-        internal static bool Has(Object target, string name, int args = 0) => Find(target.GetType(), name, args) != null;
 
         /// <summary>Calls the named method, private or not, on the most derived type; exceptions are logged.</summary>
         internal static object Send(Object target, string name, params object[] args)

@@ -14,14 +14,12 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float fixedTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float unscaledDeltaTime { get; private set; }
         // Inside FixedUpdate deltaTime is the fixed step, as in Unity.
         public static float deltaTime => inFixedStep ? fixedDeltaTime : _deltaTime;
-        public static float smoothDeltaTime => _deltaTime;
 
         internal static void BeginFrame()
         {
@@ -69,18 +67,12 @@ namespace UnityEngine
         static readonly ButtonStates<int> _mouse = new ButtonStates<int>();
         public static Vector3 acceleration { get; set; }
         public static Vector3 mousePosition { get; set; }
-        public static int touchCount => 0;
 
         public static void SetKey(KeyCode key, bool pressed) => _keys.Set(key, pressed);
         public static void SetMouseButton(int button, bool pressed) => _mouse.Set(button, pressed);
 
-        public static bool GetKey(KeyCode key) => _keys.Held(key);
         public static bool GetKeyDown(KeyCode key) => _keys.Down(key);
-        public static bool GetKeyUp(KeyCode key) => _keys.Up(key);
         public static bool GetMouseButton(int button) => _mouse.Held(button);
-        public static bool GetMouseButtonDown(int button) => _mouse.Down(button);
-        public static bool GetMouseButtonUp(int button) => _mouse.Up(button);
-        public static float GetAxis(string name) => UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetAxis(name);
 
         internal static void BeginFrame() { _keys.BeginFrame(); _mouse.BeginFrame(); }
         internal static void Reset() { _keys.Reset(); _mouse.Reset(); acceleration = Vector3.zero; mousePosition = Vector3.zero; }
@@ -90,22 +82,14 @@ namespace UnityEngine
     {
         public static int width = 640;
         public static int height = 360;
-        public static float dpi => 96;
     }
 
     public static class PlayerPrefs
     {
         static readonly Dictionary<string, object> _values = new Dictionary<string, object>();
         public static int GetInt(string key, int defaultValue = 0) => _values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => _values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => _values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static void SetInt(string key, int value) => _values[key] = value;
-        public static void SetFloat(string key, float value) => _values[key] = value;
-        public static void SetString(string key, string value) => _values[key] = value;
-        public static bool HasKey(string key) => _values.ContainsKey(key);
-        public static void DeleteKey(string key) => _values.Remove(key);
         public static void DeleteAll() => _values.Clear();
-        public static void Save() { }
     }
 
     public static class Debug
@@ -119,25 +103,16 @@ namespace UnityEngine
             Console.WriteLine(line);
         }
         public static void Log(object message) => Write("Log", message);
-        public static void Log(object message, Object context) => Write("Log", message);
-        public static void LogFormat(string format, params object[] args) => Write("Log", string.Format(format, args));
         public static void LogWarning(object message) => Write("Warning", message);
-        public static void LogWarning(object message, Object context) => Write("Warning", message);
         public static void LogError(object message) => Write("Error", message);
-        public static void LogError(object message, Object context) => Write("Error", message);
         public static void LogException(Exception e) => Write("Exception", e);
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
     }
 
     public static class Gizmos
     {
         public static Color color { get; set; }
         public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 
     public static class QualitySettings
@@ -147,10 +122,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static bool isPlaying => true;
-        public static int targetFrameRate { get; set; } = -1;
-        public static string persistentDataPath => Directory.GetCurrentDirectory();
-        public static void Quit() { }
 
         /// <summary>Writes a blank PNG of the screen size times superSize; there is no renderer.</summary>
         public static void CaptureScreenshot(string filename, int superSize = 1)

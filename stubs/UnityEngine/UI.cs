@@ -8,7 +8,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     [Serializable]
     public abstract class UnityEventBase { }
@@ -44,35 +43,20 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> _calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => _calls.Add(call);
         public void RemoveListener(UnityAction<T0> call) => _calls.Remove(call);
-        public void RemoveAllListeners() => _calls.Clear();
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in _calls.ToArray()) c(arg0); }
     }
 
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        readonly List<UnityAction<T0, T1>> _calls = new List<UnityAction<T0, T1>>();
-        public void AddListener(UnityAction<T0, T1> call) => _calls.Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => _calls.Remove(call);
-        public void RemoveAllListeners() => _calls.Clear();
-        public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> c in _calls.ToArray()) c(arg0, arg1); }
-    }
 }
 
 namespace UnityEngine.EventSystems
 {
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public class BaseEventData { }
     public class PointerEventData : BaseEventData
     {
-        public Vector2 position;
-        public GameObject pointerPress;
     }
     public class UIBehaviour : MonoBehaviour { }
-    public class EventSystem : UIBehaviour { public static EventSystem current => FindObjectOfType<EventSystem>(); }
 }
 
 namespace UnityEngine.UI
@@ -83,22 +67,12 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
-        public RectTransform rectTransform => (RectTransform)transform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
     }
     public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public Sprite sprite;
-        public Sprite overrideSprite;
-        public Type type;
-        public FillMethod fillMethod;
-        public bool preserveAspect;
         [SerializeField] float m_FillAmount = 1;
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
     }
@@ -109,7 +83,6 @@ namespace UnityEngine.UI
         public int fontSize = 14;
     }
 
-    public class RawImage : MaskableGraphic { public Texture texture; }
 
     public struct ColorBlock
     {
@@ -127,8 +100,6 @@ namespace UnityEngine.UI
     {
         public bool interactable = true;
         public ColorBlock colors = ColorBlock.defaultColorBlock;
-        public Graphic targetGraphic;
-        public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -138,36 +109,18 @@ namespace UnityEngine.UI
         public void OnPointerClick(PointerEventData eventData) { if (interactable && isActiveAndEnabled) onClick.Invoke(); }
     }
 
-    public class Toggle : Selectable
-    {
-        [Serializable] public class ToggleEvent : UnityEngine.Events.UnityEvent<bool> { }
-        public ToggleEvent onValueChanged = new ToggleEvent();
-        public ToggleGroup group;
-        bool _isOn;
-        public bool isOn { get { return _isOn; } set { if (_isOn != value) { _isOn = value; onValueChanged.Invoke(value); } } }
-    }
 
-    public class Slider : Selectable
-    {
-        public float minValue, maxValue = 1, value;
-    }
 
     public abstract class BaseMeshEffect : UIBehaviour { }
     public class Shadow : BaseMeshEffect
     {
         public Color effectColor = new Color(0, 0, 0, 0.5f);
         public Vector2 effectDistance = new Vector2(1, -1);
-        public bool useGraphicAlpha = true;
     }
     public class Outline : Shadow { }
 
     [RequireComponent(typeof(RectTransform))] public class LayoutGroup : UIBehaviour { }
     public class VerticalLayoutGroup : LayoutGroup { }
-    public class HorizontalLayoutGroup : LayoutGroup { }
-    public class GridLayoutGroup : LayoutGroup { }
     [RequireComponent(typeof(RectTransform))] public class ContentSizeFitter : UIBehaviour { }
-    public class ToggleGroup : UIBehaviour { public bool allowSwitchOff; }
-    public class LayoutElement : UIBehaviour { }
-    public class CanvasScaler : UIBehaviour { }
-    public class GraphicRaycaster : UIBehaviour { }
+    public class ToggleGroup : UIBehaviour { }
 }
