@@ -16,6 +16,11 @@ public static class Program
         float seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 10;
         GameObject player = DemoScene.Build();
         PlayerLoop.Step(seconds);
+        if (!player)
+        {
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "After {0:0.0} s: the player died", Time.time));
+            return;
+        }
         CharLife life = player.GetComponent<CharLife>();
         Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
             "After {0:0.0} s: player at {1}, health {2}/{3}, stamina {4:0.00}, gold {5}, panel {6}, enemies {7}, NPCs {8}, cars {9}",
