@@ -145,7 +145,9 @@ public class UIChanger : MonoBehaviour
     /// </summary>
     public void SwitchToCar()
     {
-        Transform newTarget = _mainChar.SitInCarController.Vehicle.transform;
+        // The seat may be undone after PlayerState last asked for this panel.
+        CharSitInCarController sitInCar = _mainChar.SitInCarController;
+        Transform newTarget = sitInCar && sitInCar.Vehicle ? sitInCar.Vehicle.transform : null;
         if (newTarget == null)
         {
             return;

@@ -128,6 +128,7 @@ public class CarTests : SceneTest
         Press("Submit");
         PlayerLoop.Step(1);
         Assert.Equal(CharSitInCarController.CharState.sitting, player.SitInCarController.CurState);
+        AssertNoExceptions();
     }
 
     [Fact]
