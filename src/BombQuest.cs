@@ -7,10 +7,14 @@ public class BombQuest : MonoBehaviour {
 	// Use this for initialization
 	void Start () 
     {
-        // Explodes on any quest completion, regardless of the result flag; the handler is never
-        // unsubscribed.
+        // Explodes on any quest completion, regardless of the result flag; the handler is
+        // unsubscribed in OnDestroy.
         GTAQuestSystem.OnQuestCompleted += Boom;
 
+    }
+    private void OnDestroy()
+    {
+        GTAQuestSystem.OnQuestCompleted -= Boom;
     }
     private void Boom(bool value)
     {

@@ -32,6 +32,8 @@ public class HintHealth : Hint
     {
         OnShow.RemoveListener(OnHintStartShow);
         OnHide.RemoveListener(OnHintHide);
+        GTAQuestSystem.OnQuestStarted -= OnQuestStarted;
+        GTAQuestSystem.OnQuestCompleted -= OnQuestCompleted;
         base.OnDestroy();
     }
 

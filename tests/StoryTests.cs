@@ -17,8 +17,7 @@ public class StoryTests : SceneTest
 
     public StoryTests()
     {
-        // A fresh start of the game: the static quest events hold no handlers of earlier scenes
-        // (BombQuest never unsubscribes, and its stale handler would throw).
+        // A fresh start of the game: the static quest events hold no handlers of earlier tests.
         foreach (string e in new[] { "OnQuestStarted", "OnQuestCompleted" })
         {
             typeof(GTAQuestSystem).GetField(e, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
@@ -189,6 +188,21 @@ public class StoryTests : SceneTest
         Assert.Equal(new[] { true }, results);
         Assert.True(quest == null);
         Assert.Equal(bomb.transform.position, GameObject.Find("Boom(Clone)").transform.position);
+    }
+
+    [Fact]
+    public void ABombGoneBeforeTheQuestEndsLeavesTheOtherListenersBe()
+    {
+        GameObject bomb = DemoScene.Root("Bomb");
+        bomb.AddComponent<BombQuest>().Set("_boom", Resources.MakeAsset(new GameObject("Boom")).transform);
+        bomb.SetActive(true);
+        PlayerLoop.Step(0.02f);
+        Object.Destroy(bomb);
+        PlayerLoop.Step(0.02f);
+        var results = new List<bool>();
+        GTAQuestSystem.OnQuestCompleted += results.Add;
+        GTAQuestSystem.QuestCompleted(true);
+        Assert.Equal(new[] { true }, results);
     }
 
     [Fact]
