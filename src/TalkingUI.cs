@@ -17,12 +17,14 @@ public class TalkingUI : MonoBehaviour
 	private TalkingWithNPC _talkingWithNPC;
 
 	private static TalkingUI _instance;
+	// The talk that Show opens the window for, read by the window's Awake.
+	private static TalkingWithNPC _showFor;
 
 	#region UnityMethods
 	private void Awake()
 	{
-		// The window and its event hookups depend on a TalkingWithNPC existing when Awake runs.
-		_talkingWithNPC = FindObjectOfType<TalkingWithNPC>();
+		// The window and its event hookups follow the talk given to Show.
+		_talkingWithNPC = _showFor;
 	}
 
 	private void OnEnable()
@@ -56,7 +58,7 @@ public class TalkingUI : MonoBehaviour
 		StartCoroutine(PrintMessage(step.message));
 	}
 
-	public static void Show()
+	public static void Show(TalkingWithNPC talkingWithNPC)
 	{
 		// Does nothing if a window is already open. Close clears _instance so the next Show
 		// creates one again.
@@ -65,6 +67,7 @@ public class TalkingUI : MonoBehaviour
 			return;
 		}
 
+		_showFor = talkingWithNPC;
 		_instance = Instantiate(Resources.Load<TalkingUI>("TalkingUI"));
 		UIManager.SetToFront(_instance.GetComponent<Canvas>());
 	}

@@ -311,7 +311,7 @@ public class TalkingWithNPC : MonoBehaviour
 
             player = col.gameObject.GetComponent<Animator>();
 
-            TalkingUI.Show();
+            TalkingUI.Show(this);
             StartTalking();
         }
     }

@@ -134,6 +134,21 @@ public class StoryTests : SceneTest
     }
 
     [Fact]
+    public void TheWindowFollowsTheTalkThePlayerEntered()
+    {
+        TalkingWithNPC first = Talk(1, false, Say("idNoMoney"));
+        Object.Instantiate(first, new Vector3(20, 0, 0), Quaternion.identity);
+        DemoScene.Player(new Vector3(20, 0, 0));
+        PlayerLoop.Step(1f);
+        TalkingUI ui = Object.FindObjectOfType<TalkingUI>();
+        Assert.Equal("Not enough money", ui.GetComponentInChildren<Text>().text);
+        Click(ui);
+        PlayerLoop.Step(0.02f);
+        Assert.True(ui == null);
+        AssertNoExceptions();
+    }
+
+    [Fact]
     public void ATalkWithoutStepsStartsNothing()
     {
         Talk(1, false);
