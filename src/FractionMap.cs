@@ -28,13 +28,16 @@ public class FractionMap : ScriptableObject
                 instance = CreateInstance<FractionMap>();
             }
 
-            // Every access to Instance reallocates the matrix and reloads it from the list.
-            // Changes not written with Save are lost on the next access.
-            int lenth = Enum.GetNames(typeof (CharacterFraction)).Length;
-            instance.fractionRelations = new CharacterRelation[lenth, lenth];
+            // The matrix is allocated and loaded from the list on the first access only, so changes
+            // made through Instance stay for Save to write.
+            if (instance.fractionRelations == null)
+            {
+                int lenth = Enum.GetNames(typeof (CharacterFraction)).Length;
+                instance.fractionRelations = new CharacterRelation[lenth, lenth];
 
             
-            instance.Load();
+                instance.Load();
+            }
             return instance;
         }
     }

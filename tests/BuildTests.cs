@@ -38,11 +38,10 @@ public class BuildTests : SceneTest
         map.Save();
         Assert.Equal(CharacterRelation.Hostile, FractionMap.Instance.GetRelation(CharacterFraction.Enemy, CharacterFraction.Player));
 
-        // Unsaved changes and a stored list of the wrong length are both dropped.
-        map.SetRelation(CharacterFraction.Player, CharacterFraction.Player, CharacterRelation.Hostile);
-        Assert.Equal(default(CharacterRelation), FractionMap.Instance.GetRelation(CharacterFraction.Player, CharacterFraction.Player));
-        map.serializedFractionRelations.RemoveAt(0);
-        Assert.Equal(default(CharacterRelation), FractionMap.Instance.GetRelation(CharacterFraction.Enemy, CharacterFraction.Player));
+        // A relation set through Instance is still there for Save through Instance.
+        FractionMap.Instance.SetRelation(CharacterFraction.Player, CharacterFraction.Player, CharacterRelation.Hostile);
+        FractionMap.Instance.Save();
+        Assert.Equal(2, map.serializedFractionRelations.FindAll(r => r == CharacterRelation.Hostile).Count);
     }
 
     [Fact]
