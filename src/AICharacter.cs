@@ -98,6 +98,16 @@ public class AICharacter : MonoBehaviour
         StopWeapon();
     }
 
+    private void OnDestroy()
+    {
+        // The fight behaviour leaves the event master, whose handler would keep it alive.
+        AIBehaviour fight;
+        if (_behaviours.TryGetValue(AICharacterState.Attack, out fight))
+        {
+            ((TacticFightStateAIBehaviour)fight).OnDestroy();
+        }
+    }
+
     private void FixedUpdate()
     {
         // The dead do nothing more.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityStandardAssets.Characters.ThirdPerson;
@@ -135,6 +136,21 @@ public class AITests : SceneTest
         Assert.True(enemy == null);
         Assert.Empty(ContrAttackTargetManager.ContrAttackTargets);
         AssertNoExceptions();
+    }
+
+    [Fact]
+    public void AFighterGoneLeavesNoHandlerWithTheEventMaster()
+    {
+        Player(new Vector3(-8, 0, 0));
+        AICharacter enemy = Npc("Enemy", new Vector3(-8, 0, 2.5f));
+        var field = typeof(NPCEventMaster).GetField("OnNPCDamaged", BindingFlags.Instance | BindingFlags.NonPublic);
+        System.Func<int> handlers = () => ((System.Delegate)field.GetValue(NPCEventMaster.Instance)).GetInvocationList().Length;
+        PlayerLoop.Step(0.1f);
+        Assert.Equal(AICharacterState.Attack, enemy.CurrentState);
+        int fighting = handlers();
+        Object.Destroy(enemy.gameObject);
+        PlayerLoop.Step(0.02f);
+        Assert.Equal(fighting - 1, handlers());
     }
 
     [Fact]

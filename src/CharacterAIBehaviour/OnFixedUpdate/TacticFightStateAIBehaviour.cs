@@ -48,11 +48,16 @@ namespace CharacterAIBehaviour.OnFixedUpdate {
 
       _aiCharacter.stateProgress = 0;
 
-      // Subscribes to a singleton event; removal happens only in the finalizer, so the handler can
-      // keep running until this object is collected.
+      // Subscribes to a singleton event, whose delegate keeps this object alive: the character's
+      // OnDestroy removes the handler, as the finalizer cannot run before that.
       NPCEventMaster.Instance.OnNPCDamaged += OnNpcDamaged;
     }
     ~TacticFightStateAIBehaviour() {
+      if (NPCEventMaster.Instance) {
+        NPCEventMaster.Instance.OnNPCDamaged -= OnNpcDamaged;
+      }
+    }
+    public void OnDestroy() {
       if (NPCEventMaster.Instance) {
         NPCEventMaster.Instance.OnNPCDamaged -= OnNpcDamaged;
       }
