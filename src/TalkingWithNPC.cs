@@ -112,9 +112,9 @@ public class TalkingWithNPC : MonoBehaviour
         player.transform.LookAt(_actors[0].transform.position);
 
 
-        // The component array is kept so that EndTalking re-enables exactly these components,
-        // including this frame's disabled ones.
-        monoBehaviours = player.GetComponents<MonoBehaviour>();
+        // The enabled components are kept so that EndTalking re-enables exactly these, and not
+        // those the player had disabled before the talk.
+        monoBehaviours = player.GetComponents<MonoBehaviour>().Where(mono => mono.enabled).ToArray();
         foreach (MonoBehaviour mono in monoBehaviours)
         {
             mono.enabled = false;
