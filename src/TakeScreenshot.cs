@@ -13,7 +13,7 @@ public class TakeScreenshot : MonoBehaviour
 
     void Start()
     {
-		
+        screenshotIndex = PlayerPrefs.GetInt("ScreenshotIndex");
     }
 	
 	void Update ()
@@ -27,9 +27,9 @@ public class TakeScreenshot : MonoBehaviour
     [ContextMenu("Take screenshot")]
     public void Take()
     {
-        // The index starts at 0 for every new instance, so a later session writes Screenshot_0.png
-        // again.
+        // The index is kept in PlayerPrefs, so a later session does not write over earlier files.
         string fileName = "Screenshot_" + screenshotIndex++ + ".png";
+        PlayerPrefs.SetInt("ScreenshotIndex", screenshotIndex);
         // supersize 4 captures at four times the screen resolution.
         Application.CaptureScreenshot(fileName, supersize);
         Debug.Log("Screenshot saved: " + fileName);
