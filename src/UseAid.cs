@@ -194,13 +194,15 @@ public class UseAid : MonoBehaviour
 
     /// <summary>
     /// Picks the icon every frame: the count when kits are in stock or no video can play, otherwise
-    /// the video icon.
+    /// the video icon. Nothing changes while no player is found.
     /// </summary>
     void Update()
     {
         if (_characterInventory == null)
         {
             FindPlayer();
+            if (_characterInventory == null)
+                return;
         }
 
         if (_characterInventory.AidKit > 0)

@@ -194,13 +194,15 @@ public class UseEnergetic : MonoBehaviour
 
     /// <summary>
     /// Picks the icon every frame: the count when drinks are in stock or no video can play,
-    /// otherwise the video icon.
+    /// otherwise the video icon. Nothing changes while no player is found.
     /// </summary>
     void Update()
     {
         if (_characterInventory == null)
         {
             FindPlayer();
+            if (_characterInventory == null)
+                return;
         }
 
         if (_characterInventory.EnergyDrink > 0)

@@ -94,6 +94,14 @@ public class EconomyTests : SceneTest
     }
 
     [Fact]
+    public void AidAndEnergyButtonsWaitForAPlayer()
+    {
+        DemoScene.Ui();
+        PlayerLoop.Step(0.1f);
+        AssertNoExceptions();
+    }
+
+    [Fact]
     public void EnergyDrinkRefillsStaminaAndTheLowEnergyAlertShowsOncePerCrossing()
     {
         Scene();
