@@ -92,6 +92,8 @@ public class GTAUIManager : MonoBehaviour
                 }
                 break;
             case UIPanelState.bck:
+                // Keeps the panel that is shown.
+                currentPanel = CurrentPanel.gameObject;
                 break;
             case UIPanelState.missionComplete:
                 // A new window is created on each switch to this state. The prefab must have a

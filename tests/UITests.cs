@@ -98,6 +98,14 @@ public class UITests : SceneTest
     }
 
     [Fact]
+    public void TheBackStateKeepsTheShownPanel()
+    {
+        DemoScene.Ui();
+        Manager.UIType = UIPanelState.bck;
+        Assert.True(On("MovePanel", "UniversalPanel"));
+    }
+
+    [Fact]
     public void FlagButtonsFollowNearbyCarPickableObjectAndEnemies()
     {
         GameObject player = PlayerScene();
