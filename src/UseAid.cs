@@ -98,6 +98,8 @@ public class UseAid : MonoBehaviour
         if (_characterInventory == null)
         {
             FindPlayer();
+            if (_characterInventory == null)
+                return;
         }
 
         if(_characterInventory.AidKit > 0)

@@ -101,6 +101,8 @@ public class UseEnergetic : MonoBehaviour
         if (_characterInventory == null)
         {
             FindPlayer();
+            if (_characterInventory == null)
+                return;
         }
 
         if (_characterInventory.EnergyDrink > 0)
