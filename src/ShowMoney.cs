@@ -20,6 +20,11 @@ public class ShowMoney : MonoBehaviour
         _moneyText.text = AchievementsManager.CurrentGold.ToString();
     }
 
+    void OnDestroy()
+    {
+        AchievementsManager.onGoldChanged -= OnGoldChangeEvent;
+    }
+
     void OnGoldChangeEvent()
     {
         if (_moneyText)
