@@ -65,6 +65,7 @@ public class Hint : MonoBehaviour
     protected void OnDestroy()
     {
         barBlinking.OnChangeColor.RemoveListener(OnChangeColorBarHealth);
+        Destroy(barBlinking);
     }
 
     private void OnChangeColorBarHealth(Color barColor)
