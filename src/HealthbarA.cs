@@ -136,6 +136,7 @@ public class HealthbarA : MonoBehaviour
             Check();
             percent += Time.deltaTime;
         }
+        SetActive(false);
     }
 
     /// <summary>
