@@ -317,6 +317,22 @@ public class FightTests : SceneTest
     }
 
     [Fact]
+    public void FireOneWithAGunAfterBackingAwayFromTheFoundTargetDoesNotThrow()
+    {
+        GameObject player = Scene();
+        DemoScene.Child(player, "Gun").AddComponent<RangedWeapon>();
+        Enemy(-8, 0.8f);
+        PlayerLoop.Step(0.1f);
+        Press("Fire1", 0.5f);
+        CrossPlatformInputManager.SetAxis("Vertical", -1);
+        PlayerLoop.Step(0.04f);
+        CrossPlatformInputManager.SetAxis("Vertical", 0);
+        Press("NextWeapon");
+        Press("Fire1");
+        AssertNoExceptions();
+    }
+
+    [Fact]
     public void MagicBallFormsAtTheHandsAndHitsItsTargetOrFliesAheadForItsLifetime()
     {
         GameObject player = Scene();

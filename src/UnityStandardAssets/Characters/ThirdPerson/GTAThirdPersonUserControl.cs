@@ -397,6 +397,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
                 if (v < 0)
                 {
                     _targetFightingMode = null;
+                    _fightingMode = false;
                 }
                 //Control for character movement
                 h = Mathf.Clamp(h, -1, 1);
