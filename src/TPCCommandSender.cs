@@ -10,6 +10,7 @@ public class TPCCommandSender {
     private TPCCommand strafeCommand;
     private TPCCommand turnCommand;
     private TPCCommand jumpCommand;
+    private TPCCommand hitCommand;
     #endregion
 
     #region Constructor
@@ -19,6 +20,7 @@ public class TPCCommandSender {
         strafeCommand = new TPCCommand(TPCCommandType.strafe, 0);
         turnCommand = new TPCCommand(TPCCommandType.turn, 0);
         jumpCommand = new TPCCommand(TPCCommandType.jump, 0);
+        hitCommand = new TPCCommand(TPCCommandType.hit, 0);
     }
     #endregion
     #region Public API
@@ -43,8 +45,8 @@ public class TPCCommandSender {
             case TPCCommandType.strafe:
                 command = strafeCommand;
                 break;
-            // No instance is kept for hit, so command stays null here.
             case TPCCommandType.hit:
+                command = hitCommand;
                 break;
             case TPCCommandType.jump:
                 command = jumpCommand;

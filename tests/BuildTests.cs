@@ -30,6 +30,13 @@ public class BuildTests : SceneTest
     }
 
     [Fact]
+    public void CommandSenderGivesAHitCommandToo()
+    {
+        TPCCommand hit = new TPCCommandSender().CreateCommand(TPCCommandType.hit, 0.5f);
+        Assert.Equal((TPCCommandType.hit, 0.5f), (hit.type, hit.value));
+    }
+
+    [Fact]
     public void FractionMapRelationsSurviveSaveIntoTheNextInstance()
     {
         FractionMap map = FractionMap.Instance;
