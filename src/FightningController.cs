@@ -545,19 +545,25 @@ public class FightningController : MonoBehaviour
 
 	public void RemoveEnemy(GTAThirdPersonCharacter tpc)
 	{
-		if (_currentEnemy.GetInstanceID() == tpc.GetInstanceID())
+		if (_currentEnemy && _currentEnemy.GetInstanceID() == tpc.GetInstanceID())
 		{
 			SetCurrentEnemy(null);
 		}
 		_enemiesBuffer.Remove(tpc);
+		_enemies.Remove(tpc);
 	}
 
 	/// <summary>
-	/// Same grounded, fraction and height checks as AddEnemy. A null argument returns false, so
-	/// passing null never clears _currentEnemy.
+	/// Same grounded, fraction and height checks as AddEnemy. A null argument clears _currentEnemy.
 	/// </summary>
 	public bool SetCurrentEnemy(GTAThirdPersonCharacter tpc)
 	{
+		if (!tpc)
+		{
+			_currentEnemy = null;
+			return true;
+		}
+
 		if (_tpc.IsClimbing || _tpc.IsFlying || !_tpc.M_IsGrounded)
 		{
 			return false;

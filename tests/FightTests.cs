@@ -158,7 +158,7 @@ public class FightTests : SceneTest
         Life(b).TakeDamage(100, player, 0);
         PlayerLoop.Step(1f);
         Assert.DoesNotContain(a, fight.Enemies);
-        PlayerLoop.Step(1f); // the dead one went with its body
+        PlayerLoop.Step(1f); // the dead one left the list as it died
         Assert.Empty(fight.Enemies);
         Assert.Equal(MusicType.LevelBackground, MMusic.Instance.CurrentClip);
         AssertNoExceptions();
@@ -179,6 +179,37 @@ public class FightTests : SceneTest
         PlayerLoop.Step(1f);
         Assert.Empty(fight.Enemies);
         Assert.Equal(MusicType.LevelBackground, MMusic.Instance.CurrentClip);
+    }
+
+    [Fact]
+    public void TheNextEnemyBecomesTheTargetWhenTheCurrentOneLeaves()
+    {
+        Scene();
+        FightningController fight = FightningController.Instance;
+        PlayerLoop.Step(0.1f);
+        GTAThirdPersonCharacter a = Enemy(-8, 20), b = Enemy(-6, 25);
+        fight.AddEnemy(a);
+        fight.AddEnemy(b);
+        PlayerLoop.Step(1f);
+        a.transform.position = new Vector3(-8, 0, 40);
+        PlayerLoop.Step(1f);
+        Assert.Same(b, fight.CurrentEnemy);
+    }
+
+    [Fact]
+    public void DeadEnemiesLeaveTheListAsTheyDieWhoeverKilledThem()
+    {
+        Scene();
+        FightningController fight = FightningController.Instance;
+        PlayerLoop.Step(0.1f);
+        GTAThirdPersonCharacter a = Enemy(-8, 20), b = Enemy(-6, 25);
+        fight.AddEnemy(a);
+        fight.AddEnemy(b);
+        PlayerLoop.Step(1f);
+        GameObject blast = new GameObject("Blast");
+        Life(a).TakeDamage(100, blast, 0);
+        Life(b).TakeDamage(100, blast, 0);
+        Assert.Empty(fight.Enemies);
     }
 
     [Fact]
