@@ -439,8 +439,8 @@ public class FightningController : MonoBehaviour
     float _nextSortingTime;
 
 	/// <summary>
-	/// A single bubble pass, not a full sort. Each element moves at most one slot earlier. Within
-	/// one second of the last call it returns the input list itself, not a copy.
+	/// Bubble passes until the list is in order, nearest first. Within one second of the last call it
+	/// returns the input list itself, not a copy.
 	/// </summary>
 	List<GTAThirdPersonCharacter> SortEnemiesByDistance(List<GTAThirdPersonCharacter> tList)
 	{
@@ -463,6 +463,9 @@ public class FightningController : MonoBehaviour
 					GTAThirdPersonCharacter tTmp = newList[j - 1]; 
 					newList[j - 1] = newList[j]; 
 					newList[j] = tTmp; 
+					// The pass starts over after a swap, so it ends only once the list is in order.
+					j = -1;
+					tmpDistance = -1;
 				}
 				else
 				{

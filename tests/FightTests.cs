@@ -213,6 +213,21 @@ public class FightTests : SceneTest
     }
 
     [Fact]
+    public void TheNearestOfThreeEnemiesIsFoundWhereverItIsListed()
+    {
+        GameObject player = Scene();
+        FightningController fight = FightningController.Instance;
+        PlayerLoop.Step(0.1f);
+        player.GetComponent<GTAThirdPersonUserControl>().enabled = false; // else its asking keeps the sort in its 1 s throttle
+        GTAThirdPersonCharacter a = Enemy(-8, 20), b = Enemy(-6, 15), c = Enemy(-7, 5);
+        fight.AddEnemy(a);
+        fight.AddEnemy(b);
+        fight.AddEnemy(c);
+        PlayerLoop.Step(1f);
+        Assert.Same(c, fight.GetNearEnemy());
+    }
+
+    [Fact]
     public void ComboResetsFiveSecondsAfterTheLastHitOrOnHitsTaken()
     {
         GameObject player = Scene();
