@@ -363,6 +363,20 @@ public class FightTests : SceneTest
     }
 
     [Fact]
+    public void AGunAimsAlongThePlayersFacingWhenTurnedFromWorldForward()
+    {
+        GameObject player = Scene();
+        player.transform.rotation = Quaternion.Euler(0, 90, 0);
+        DemoScene.Child(player, "Gun").AddComponent<RangedWeapon>();
+        Transform target = new GameObject("Target", typeof(TargetableObject)).transform;
+        target.position = new Vector3(2, 0, 0);
+        GameObject.CreatePrimitive(PrimitiveType.Cube).transform.position = new Vector3(-8, 0, 5); // world forward only
+        PlayerLoop.Step(0.1f);
+        Press("NextWeapon");
+        Assert.Same(target, player.GetComponent<GTAThirdPersonUserControl>().BattleTarget);
+    }
+
+    [Fact]
     public void FireOneWithAGunAfterBackingAwayFromTheFoundTargetDoesNotThrow()
     {
         GameObject player = Scene();

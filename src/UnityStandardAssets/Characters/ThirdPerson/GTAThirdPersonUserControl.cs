@@ -632,8 +632,9 @@ namespace UnityStandardAssets.Characters.ThirdPerson
                 if (normDiff.z > _aimAutoNormalZLimit)
                 {
                     // The ray starts 2 units out and stops 3 units short of the full distance, to
-                    // skip both the player's and the target's colliders.
-                    if (Physics.Raycast(transform.position + normDiff * 2f, normDiff, positionDiff.magnitude - 3f))
+                    // skip both the player's and the target's colliders; it runs in world space.
+                    var worldDiff = transform.TransformDirection(normDiff);
+                    if (Physics.Raycast(transform.position + worldDiff * 2f, worldDiff, positionDiff.magnitude - 3f))
                     {
                         return true;
                     }
