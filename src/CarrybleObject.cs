@@ -65,9 +65,9 @@ public class CarrybleObject : MonoBehaviour {
 			transform.position = handPosition;
 			transform.rotation = handRotation;
 		} else {
-			// The rotation is combined with the pivot's local rotation so the pivot, not the root,
-			// lines up with the hand.
-			transform.rotation = handRotation * _pivotPoint.localRotation;
+			// The rotation undoes the pivot's local rotation so the pivot, not the root, lines up
+			// with the hand.
+			transform.rotation = handRotation * Quaternion.Inverse(_pivotPoint.localRotation);
 			// The offset uses the pivot's world position from before this call, so it reflects the
 			// new rotation only on the next call.
 			transform.position = handPosition - (_pivotPoint.position - transform.position);

@@ -212,6 +212,20 @@ public class PlayerTests : SceneTest
     }
 
     [Fact]
+    public void ACarriedObjectLinesItsTurnedPivotUpWithTheHand()
+    {
+        GTAThirdPersonCharacter tpc = Scene();
+        GameObject bag = Box(new Vector3(-8, 0, 3), 5);
+        Transform pivot = DemoScene.Child(bag, "Pivot", new Vector3(0, 0.5f, 0.2f)).transform;
+        pivot.localRotation = Quaternion.Euler(0, 90, 0);
+        tpc.ObjectInHand = bag.AddComponent<CarrybleObject>().Set("_pivotPoint", pivot);
+        PlayerLoop.Step(0.1f);
+        Transform hand = tpc.M_Animator.GetBoneTransform(HumanBodyBones.RightHand);
+        Assert.Equal(0f, Quaternion.Angle(hand.rotation, pivot.rotation), 1);
+        Assert.Equal(hand.position, pivot.position);
+    }
+
+    [Fact]
     public void ThrownShieldHitsTheCharacterAheadAndComesBack()
     {
         GTAThirdPersonCharacter tpc = Scene();
