@@ -156,16 +156,15 @@ public class CameraFollowChar : MonoBehaviour
                 _distance += (_maxDistance - _distance) * Time.fixedDeltaTime;
             }
 
-            // This second easing overrides the mode distance: carried objects push it toward
-            // mass*2/1650+2, e.g. 1650 mass gives 4; otherwise toward 3, so battle and aim
-            // distances are pulled back.
+            // Carried objects push the distance toward mass*2/1650+2, e.g. 1650 mass gives 4;
+            // otherwise, outside battle and aim, it eases toward 3 a second time.
             CharPickingUpObject pickUpController = target.transform.root.GetComponent<GTAThirdPersonCharacter>().PickUpObjectController;
             if (pickUpController != null && pickUpController.PickedObject != null)
             {
                 float massFactor = pickUpController.PickedObject.GetComponent<Rigidbody>().mass * 2 / 1650f + 3 - 1;
                 _distance += (massFactor - _distance) * Time.fixedDeltaTime;
             }
-            else
+            else if (!Fight && !TargetImage.IsAimModeOn)
             {
                 _distance += (_maxDistance - _distance) * Time.fixedDeltaTime;
             }

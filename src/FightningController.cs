@@ -636,7 +636,11 @@ public class FightningController : MonoBehaviour
 		}
 
 		Gizmos.color = new Color(0, 1, 0, .5f);
-		Gizmos.DrawCube(_playerPoint.position, Vector3.one);
+		// The player point exists only once Start has run.
+		if (_playerPoint)
+		{
+			Gizmos.DrawCube(_playerPoint.position, Vector3.one);
+		}
 	}
 
 	/// <summary>

@@ -56,13 +56,14 @@ public class OutlineTargetingObject : MonoBehaviour
     }
 
     /// <summary>
-    /// Restores each renderer's original shared material.
+    /// Destroys each renderer's outline copy and restores its original shared material.
     /// </summary>
     private void DeactivateOutline()
     {
         _outlinedObj = null;
         foreach (OutlinedMeshes om in _outlinedMeshesList)
         {
+            Destroy(om.RendMesh.sharedMaterial);
             om.RendMesh.sharedMaterial = om.BaseMaterial;
         }
         _outlinedMeshesList.Clear();

@@ -224,12 +224,13 @@ namespace UnityStandardAssets.Characters.ThirdPerson
                 if (CrossPlatformInputManager.GetButtonDown(_jump) && !GetComponent<RagdollHelper>().ragdolled)
                 {
                     // Jumping while able to fly switches into FlyState and aligns the body with
-                    // the flat camera forward, so flight starts facing the view.
+                    // the flat camera forward (without a camera, its own), so flight starts facing
+                    // the view.
                     if (m_Character.canFly)
                     {
                         var state = new FlyState(m_Character);
                         m_Character.TPCState = state;
-                        m_CamForward = Vector3.Scale(m_Cam.forward, new Vector3(1, 0, 1)).normalized;
+                        m_CamForward = m_Cam != null ? Vector3.Scale(m_Cam.forward, new Vector3(1, 0, 1)).normalized : transform.forward;
                         transform.forward = m_CamForward;
                         m_Character.PrevRotationY = transform.rotation;
                     }
@@ -383,7 +384,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
                     {
                         m_Move = v * transform.forward + h * transform.right;
 
-                        if (!m_Character.IsClimbing && !m_Character.IsFlying)
+                        if (m_Cam != null && !m_Character.IsClimbing && !m_Character.IsFlying)
                         {
                             m_CamForward = Vector3.Scale(m_Cam.forward, new Vector3(1, 0, 1)).normalized;
                             m_Move = v * m_CamForward + h * m_Cam.right;
@@ -403,7 +404,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
                 h = Mathf.Clamp(h, -1, 1);
                 m_Move = v * transform.forward + h * transform.right;
 
-                if (!m_Character.IsClimbing && !m_Character.IsFlying)
+                if (m_Cam != null && !m_Character.IsClimbing && !m_Character.IsFlying)
                 {
                     m_CamForward = Vector3.Scale(m_Cam.forward, new Vector3(1, 0, 1)).normalized;
                     // Camera-relative movement with sideways input halved: h = 1 adds only 0.5 of
@@ -546,7 +547,8 @@ namespace UnityStandardAssets.Characters.ThirdPerson
                 groundMask = LayerMask.GetMask("Default", "Vehicles", "Water");
             }
             RaycastHit hit;
-            var sceneCamera = Camera.main.transform;
+            // Without a main camera the player's own view is used.
+            var sceneCamera = Camera.main != null ? Camera.main.transform : transform;
             // The ray starts 3 units ahead of the camera so it does not hit the player; with no
             // hit within 100 units it aims 1000 units along the view.
             if (Physics.Raycast(sceneCamera.position + sceneCamera.forward * 3, sceneCamera.forward, out hit, 100))
