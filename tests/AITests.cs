@@ -105,6 +105,22 @@ public class AITests : SceneTest
     }
 
     [Fact]
+    public void WhileTheFlyingPlayerHasNoCurrentEnemyTheOthersWait()
+    {
+        GameObject player = Player(new Vector3(-8, 0, 0));
+        AICharacter first = Npc("Criminal", new Vector3(-8, 0, 5));
+        AICharacter second = Npc("Criminal", new Vector3(-8, 0, -5));
+        PlayerLoop.Step(2);
+        GTAThirdPersonCharacter tpc = player.GetComponent<GTAThirdPersonCharacter>();
+        tpc.TPCState = new FlyState(tpc);
+        first.GetComponent<CharLife>().TakeDamage(1000, player, 0);
+        PlayerLoop.Step(5);
+        Assert.Null(FightningController.Instance.CurrentEnemy);
+        Assert.False(second.PreperingMeleeAttackNow);
+        AssertNoExceptions();
+    }
+
+    [Fact]
     public void DamageRestartsTheWindUpAHitByThePlayerDropsItToIdleAndDeathEndsIt()
     {
         GameObject player = Player(new Vector3(-8, 0, 0));

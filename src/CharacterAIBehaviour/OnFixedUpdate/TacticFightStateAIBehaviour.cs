@@ -190,7 +190,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate {
 
     /// <summary>
     /// Only one enemy attacks at a time: the current enemy may start when nobody is attacking, and
-    /// any other only while the current enemy is taking damage.
+    /// any other only while the current enemy is taking damage. Without a current enemy none may.
     /// </summary>
     bool CanAttackByFightingController() {
       if (FightningController.Instance.CurrentEnemy == _characterController) {
@@ -199,7 +199,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate {
         }
       }
       else {
-        if (FightningController.Instance.CurrentEnemy.IsResivingDamage())
+        if (FightningController.Instance.CurrentEnemy && FightningController.Instance.CurrentEnemy.IsResivingDamage())
           if (FightningController.Instance.CountAttackingEnemies() == 0) {
             return true;
           }
