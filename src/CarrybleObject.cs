@@ -68,8 +68,8 @@ public class CarrybleObject : MonoBehaviour {
 			// The rotation undoes the pivot's local rotation so the pivot, not the root, lines up
 			// with the hand.
 			transform.rotation = handRotation * Quaternion.Inverse(_pivotPoint.localRotation);
-			// The offset uses the pivot's world position from before this call, so it reflects the
-			// new rotation only on the next call.
+			// The offset uses the pivot's world position under the new rotation, so the pivot lands
+			// on the hand.
 			transform.position = handPosition - (_pivotPoint.position - transform.position);
 		}
 	}
