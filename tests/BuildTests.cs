@@ -49,6 +49,13 @@ public class BuildTests : SceneTest
         FractionMap.Instance.SetRelation(CharacterFraction.Player, CharacterFraction.Player, CharacterRelation.Hostile);
         FractionMap.Instance.Save();
         Assert.Equal(2, map.serializedFractionRelations.FindAll(r => r == CharacterRelation.Hostile).Count);
+
+        // A new session (matrix not serialized) loads them back, and drops a list of the wrong length.
+        map.fractionRelations = null;
+        Assert.Equal(CharacterRelation.Hostile, FractionMap.Instance.GetRelation(CharacterFraction.Player, CharacterFraction.Player));
+        map.serializedFractionRelations.RemoveAt(0);
+        map.fractionRelations = null;
+        Assert.Equal(default(CharacterRelation), FractionMap.Instance.GetRelation(CharacterFraction.Enemy, CharacterFraction.Player));
     }
 
     [Fact]
