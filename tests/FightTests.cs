@@ -164,16 +164,24 @@ public class FightTests : SceneTest
         AssertNoExceptions();
     }
 
-    [Fact]
-    public void TwoEnemiesLeavingTogetherLeaveTheListOnTheSameCheck()
+    // Two enemies far ahead, added to the fight.
+    static FightningController TwoEnemies(out GTAThirdPersonCharacter a, out GTAThirdPersonCharacter b)
     {
         Scene();
         FightningController fight = FightningController.Instance;
         PlayerLoop.Step(0.1f);
-        GTAThirdPersonCharacter a = Enemy(-8, 20), b = Enemy(-6, 25);
+        a = Enemy(-8, 20);
+        b = Enemy(-6, 25);
         fight.AddEnemy(a);
         fight.AddEnemy(b);
         PlayerLoop.Step(1f);
+        return fight;
+    }
+
+    [Fact]
+    public void TwoEnemiesLeavingTogetherLeaveTheListOnTheSameCheck()
+    {
+        FightningController fight = TwoEnemies(out GTAThirdPersonCharacter a, out GTAThirdPersonCharacter b);
         Assert.Equal(2, fight.Enemies.Count);
         a.transform.position = b.transform.position = new Vector3(-8, 0, 40);
         PlayerLoop.Step(1f);
@@ -184,13 +192,7 @@ public class FightTests : SceneTest
     [Fact]
     public void TheNextEnemyBecomesTheTargetWhenTheCurrentOneLeaves()
     {
-        Scene();
-        FightningController fight = FightningController.Instance;
-        PlayerLoop.Step(0.1f);
-        GTAThirdPersonCharacter a = Enemy(-8, 20), b = Enemy(-6, 25);
-        fight.AddEnemy(a);
-        fight.AddEnemy(b);
-        PlayerLoop.Step(1f);
+        FightningController fight = TwoEnemies(out GTAThirdPersonCharacter a, out GTAThirdPersonCharacter b);
         a.transform.position = new Vector3(-8, 0, 40);
         PlayerLoop.Step(1f);
         Assert.Same(b, fight.CurrentEnemy);
@@ -199,13 +201,7 @@ public class FightTests : SceneTest
     [Fact]
     public void DeadEnemiesLeaveTheListAsTheyDieWhoeverKilledThem()
     {
-        Scene();
-        FightningController fight = FightningController.Instance;
-        PlayerLoop.Step(0.1f);
-        GTAThirdPersonCharacter a = Enemy(-8, 20), b = Enemy(-6, 25);
-        fight.AddEnemy(a);
-        fight.AddEnemy(b);
-        PlayerLoop.Step(1f);
+        FightningController fight = TwoEnemies(out GTAThirdPersonCharacter a, out GTAThirdPersonCharacter b);
         GameObject blast = new GameObject("Blast");
         Life(a).TakeDamage(100, blast, 0);
         Life(b).TakeDamage(100, blast, 0);
