@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using Xunit;
 
-/// <summary>The scene of the start, and the jobs that ran as soon as the scripts built.</summary>
+/// <summary>The scene of the start, and what runs as soon as the scripts build.</summary>
 public class BuildTests : SceneTest
 {
     [Fact]

@@ -6,7 +6,7 @@ using UnityStandardAssets.Characters.ThirdPerson;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Health and energy watch, consumables, shop and money (issue 4).</summary>
+/// <summary>Health and energy watch, consumables, shop and money.</summary>
 public class EconomyTests : SceneTest
 {
     private GameObject _player;

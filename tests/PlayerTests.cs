@@ -3,7 +3,7 @@ using UnityStandardAssets.Characters.ThirdPerson;
 using Xunit;
 using static UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager;
 
-/// <summary>The player's own control jobs (issue 3): move, jump, fly, stun, camera, pick up, shield, feet.</summary>
+/// <summary>The player's own controls: move, jump, fly, stun, camera, pick up, shield, feet.</summary>
 public class PlayerTests : SceneTest
 {
     // Ground, the player at (-8, 0, 0) and the camera rig behind it.

@@ -7,7 +7,7 @@ using UnityStandardAssets.Characters.ThirdPerson;
 using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 
-/// <summary>The UI jobs: panels, flag buttons, flashing, highlighting, colours, particles, hints, pause.</summary>
+/// <summary>The UI: panels, flag buttons, flashing, highlighting, colours, particles, hints, pause.</summary>
 public class UITests : SceneTest
 {
     static GameObject Ui(string path) => GameObject.Find("Canvas").transform.Find(path).gameObject;
