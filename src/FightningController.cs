@@ -614,7 +614,7 @@ public class FightningController : MonoBehaviour
 			AICharacter aIc = tpc.GetComponent<AICharacter>();
 			if (aIc)
 			{
-				aIc.Attack(this.gameObject.transform);
+				aIc.Attack(transform);
 			}
 			
 			if (_charLife != c && !c.GetComponent<CharSitInCarController>() && c.CurrentHealth > 0)

@@ -95,7 +95,7 @@ public class SuperAttack : MonoBehaviour
         {
             // Colliders whose root is this object's transform are skipped, so the attacker does
             // not hit itself.
-            if (hits[i].transform.root.gameObject.transform.GetInstanceID() != transform.GetInstanceID())
+            if (hits[i].transform.root.GetInstanceID() != transform.GetInstanceID())
             {
                 CharLife charl = hits[i].transform.root.GetComponent<CharLife>();
                 if (charl)

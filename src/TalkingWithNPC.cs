@@ -219,8 +219,8 @@ public class TalkingWithNPC : MonoBehaviour
 
 
         //back camera to others lookings
-        Camera.main.transform.transform.position = actor.position + actor.forward * 2f + actor.right + actor.up * 1.5f + deltaPositionCamera;
-        Camera.main.transform.transform.LookAt(actor.position + actor.up * 1.5f);
+        Camera.main.transform.position = actor.position + actor.forward * 2f + actor.right + actor.up * 1.5f + deltaPositionCamera;
+        Camera.main.transform.LookAt(actor.position + actor.up * 1.5f);
 
         if (OnNextStep != null)
         {
