@@ -300,12 +300,12 @@ public class AICharacter : MonoBehaviour
     public void Attack(Transform target)
     {
         // The player's fight controller must list the attacker, so the tactic fight has a current enemy.
-        bool player = target.GetComponent<FightningController>();
-        if (player && !FightningController.Instance.AddEnemy(_tpc))
+        bool targetIsPlayer = target.GetComponent<FightningController>();
+        if (targetIsPlayer && !FightningController.Instance.AddEnemy(_tpc))
         {
             return;
         }
-        _tacticFight = player;
+        _tacticFight = targetIsPlayer;
         AttackTarget = target;
         ChangeState(AICharacterState.Attack);
     }

@@ -29,8 +29,8 @@ public class AllyHealPlayer : MonoBehaviour
     {
         if (_playerCharLife == null)
         {
-            GameObject _player = GameObject.FindGameObjectWithTag("Player");
-            _playerCharLife = _player.GetComponent<CharLife>();
+            GameObject player = GameObject.FindGameObjectWithTag("Player");
+            _playerCharLife = player.GetComponent<CharLife>();
             return;
         }
 
@@ -66,15 +66,15 @@ public class AllyHealPlayer : MonoBehaviour
         _playerCharLife.TakeDamage(-_effectForce);
         _playerCharLife.GetComponent<GTAThirdPersonCharacter>().SetStun(false, 0f, 0f);
 
-        Transform bone = _animator.GetBoneTransform(HumanBodyBones.RightHand);
-        ParticleSystem ps = Instantiate(_particleInHand, bone.position, _particleInHand.transform.rotation, bone);
+        Transform handBone = _animator.GetBoneTransform(HumanBodyBones.RightHand);
+        ParticleSystem handParticles = Instantiate(_particleInHand, handBone.position, _particleInHand.transform.rotation, handBone);
         // Both effects are parented to bones so they move with the hands and chest, and are
         // removed after one cycle.
-        Destroy(ps.gameObject, ps.main.duration);
+        Destroy(handParticles.gameObject, handParticles.main.duration);
 
-        Transform bone2 = _playerCharLife.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Chest);
-        ParticleSystem ps2 = Instantiate(_healParticles, bone2.position, _healParticles.transform.rotation, bone2);
-        Destroy(ps2.gameObject, ps2.main.duration);
+        Transform chestBone = _playerCharLife.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Chest);
+        ParticleSystem chestParticles = Instantiate(_healParticles, chestBone.position, _healParticles.transform.rotation, chestBone);
+        Destroy(chestParticles.gameObject, chestParticles.main.duration);
 
         AudioSource.PlayClipAtPoint(_healSound, _playerCharLife.transform.position, MSound.volume);
     }

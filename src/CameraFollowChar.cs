@@ -161,8 +161,8 @@ public class CameraFollowChar : MonoBehaviour
             CharPickingUpObject pickUpController = target.transform.root.GetComponent<GTAThirdPersonCharacter>().PickUpObjectController;
             if (pickUpController != null && pickUpController.PickedObject != null)
             {
-                float massFactor = pickUpController.PickedObject.GetComponent<Rigidbody>().mass * 2 / 1650f + 3 - 1;
-                _distance += (massFactor - _distance) * Time.fixedDeltaTime;
+                float carryDistance = pickUpController.PickedObject.GetComponent<Rigidbody>().mass * 2 / 1650f + 3 - 1;
+                _distance += (carryDistance - _distance) * Time.fixedDeltaTime;
             }
             else if (!Fight && !TargetImage.IsAimModeOn)
             {
@@ -253,8 +253,8 @@ public class CameraFollowChar : MonoBehaviour
                     }
                     if (targetTPC.M_Rigidbody.velocity.magnitude < 1 && targetTPC.M_IsGrounded)
                     {
-                        float tharget = CrossPlatformInputManager.GetAxis("Horizontal") * 3 + CrossPlatformInputManager.GetAxis("Mouse X") * xSpeed * 0.02f;
-                        x += tharget;
+                        float yawStep = CrossPlatformInputManager.GetAxis("Horizontal") * 3 + CrossPlatformInputManager.GetAxis("Mouse X") * xSpeed * 0.02f;
+                        x += yawStep;
                         y -= CrossPlatformInputManager.GetAxis(_mouseY) * ySpeed * 0.02f;
                         y = ClampAngle(y, yMinLimit, yMaxLimit);
                     }

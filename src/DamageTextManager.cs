@@ -90,16 +90,16 @@ public class DamageTextManager : MonoBehaviour
                 return;
             }
         }
-        Text txtPool = Instantiate(_damageText, transform);
-        txtPool.transform.position = Camera.main.WorldToScreenPoint(charLife.transform.position + Vector3.up * 2); 
-        _textPool.Add(txtPool);
+        Text newText = Instantiate(_damageText, transform);
+        newText.transform.position = Camera.main.WorldToScreenPoint(charLife.transform.position + Vector3.up * 2); 
+        _textPool.Add(newText);
         if (_lastDamage > 0.1f && damage > _lastDamage * 1.5f)
         {
-            UpdateSuperText(txtPool, damage);
+            UpdateSuperText(newText, damage);
         }
         else
         {
-            UpdateText(txtPool, damage);
+            UpdateText(newText, damage);
 
         }
 

@@ -323,23 +323,23 @@ public class FightningController : MonoBehaviour
 		}
 	}
 
-	private void OnNPCDied(CharLife obj)
+	private void OnNPCDied(CharLife charLife)
 	{
-		GTAThirdPersonCharacter tpc = obj.GetComponent<GTAThirdPersonCharacter>();
+		GTAThirdPersonCharacter tpc = charLife.GetComponent<GTAThirdPersonCharacter>();
 
 		if (!tpc)
 		{
 			return;
 		}
 
-		GTAThirdPersonCharacter helper = _enemies.Find(x => x.GetInstanceID() == tpc.GetInstanceID());
+		GTAThirdPersonCharacter listedEnemy = _enemies.Find(x => x.GetInstanceID() == tpc.GetInstanceID());
 
-		if (!helper)
+		if (!listedEnemy)
 		{
 			return;
 		}
 
-		RemoveEnemy(helper);
+		RemoveEnemy(listedEnemy);
 
 		if (_currentEnemy == tpc)
 		{

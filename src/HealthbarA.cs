@@ -84,8 +84,8 @@ public class HealthbarA : MonoBehaviour
     /// </summary>
     public void UpdateHealthBar(float currentHP, float maxHP)
     {
-        float _health = currentHP / maxHP;
-        healthbar.fillAmount = _health;
+        float fill = currentHP / maxHP;
+        healthbar.fillAmount = fill;
 
         if (coroutine != null)
         {

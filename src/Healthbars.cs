@@ -137,13 +137,13 @@ public class Healthbars : MonoBehaviour
         }
 
         //доступной полоски хп нет - создаем новую
-        GameObject gameObject;
-        gameObject = Instantiate(goPrefab);
-        gameObject.transform.SetParent(transform);
+        GameObject healthBar;
+        healthBar = Instantiate(goPrefab);
+        healthBar.transform.SetParent(transform);
         // Assigned before activation for the same reason; the prefab is expected to be inactive.
-        gameObject.GetComponent<HealthbarA>().dObj = newNPS.GetComponent<CharLife>();
+        healthBar.GetComponent<HealthbarA>().dObj = newNPS.GetComponent<CharLife>();
 
-        gameObject.gameObject.SetActive(true);
-        listData.Add(new Data(newNPS, gameObject.transform));
+        healthBar.SetActive(true);
+        listData.Add(new Data(newNPS, healthBar.transform));
     }
 }

@@ -19,7 +19,7 @@ public class MagicBall : MonoBehaviour
     private float _speed = 1f;
     private float timeDestroy = 10;
 
-    private Transform _self;
+    private Transform _thrower;
     private float lastTime;
 
     private bool _isAccessTrigger = false;
@@ -52,13 +52,13 @@ public class MagicBall : MonoBehaviour
         }
     }
 
-    public void Throw(Vector3 direction, float speed, Transform self, float lifeTime)
+    public void Throw(Vector3 direction, float speed, Transform thrower, float lifeTime)
     {
         _direction = direction;
         _speed = speed;
         isThrow = true;
         timeDestroy = lifeTime;
-        _self = self;
+        _thrower = thrower;
         // Triggers are ignored until thrown, so a ball still in the caster's hands cannot hit
         // anything.
         _isAccessTrigger = true;
@@ -67,12 +67,12 @@ public class MagicBall : MonoBehaviour
     void OnTriggerEnter(Collider collision)
     {
         // Comparing roots keeps the ball from hitting its own thrower's child colliders.
-        if (collision.transform.root != _self && _isAccessTrigger)
+        if (collision.transform.root != _thrower && _isAccessTrigger)
         {
             CharLife characterLife = collision.transform.root.GetComponent<CharLife>();
             if (characterLife)
             {
-                characterLife.TakeDamage(_damage, _self.gameObject, 0.3f);
+                characterLife.TakeDamage(_damage, _thrower.gameObject, 0.3f);
             }
             Explosion();
             // The 5 s delay leaves time for the explosion visuals; the collider is disabled so no

@@ -199,11 +199,11 @@ namespace UnityStandardAssets.Characters.ThirdPerson
                 //Target
                 UpdateAimTargetPos();
                 //lastPos
-                t1 += Time.deltaTime;
+                lastPosTimer += Time.deltaTime;
                 // last_pos is sampled once per interval (1 second), not every frame.
-                if (t1 > interval)
+                if (lastPosTimer > interval)
                 {
-                    t1 = 0;
+                    lastPosTimer = 0;
                     last_pos = transform.position;
                 }
 
@@ -505,19 +505,19 @@ namespace UnityStandardAssets.Characters.ThirdPerson
                 float u = CrossPlatformInputManager.GetAxis(_up);
                 float strafe = CrossPlatformInputManager.GetAxis(_strafe);
 
-                TPCCommand f = _commandSender.CreateCommand(TPCCommandType.forward, v);
-                TPCCommand t = _commandSender.CreateCommand(TPCCommandType.turn, h);
-                TPCCommand u_ = _commandSender.CreateCommand(TPCCommandType.up, u);
-                m_Character.TPCState.ExecuteCommand(f);
-                m_Character.TPCState.ExecuteCommand(t);
-                m_Character.TPCState.ExecuteCommand(u_);
+                TPCCommand forwardCommand = _commandSender.CreateCommand(TPCCommandType.forward, v);
+                TPCCommand turnCommand = _commandSender.CreateCommand(TPCCommandType.turn, h);
+                TPCCommand upCommand = _commandSender.CreateCommand(TPCCommandType.up, u);
+                m_Character.TPCState.ExecuteCommand(forwardCommand);
+                m_Character.TPCState.ExecuteCommand(turnCommand);
+                m_Character.TPCState.ExecuteCommand(upCommand);
             }
         }
 
         // Aiming system
         Vector3 last_pos;
         float interval = 1;
-        float t1 = 0;
+        float lastPosTimer = 0;
         public void NextWeapon()
         {
             m_Character.TakeGun();
