@@ -84,12 +84,12 @@ public class ControllerItemInventory : MonoBehaviour
     void ActionItem()
     {
         // If no Player-tagged object exists, nothing happens and no item is spent.
-        GameObject gOthisPlayer = GameObject.FindGameObjectWithTag(tagPlayer);
-        if (gOthisPlayer)
+        GameObject player = GameObject.FindGameObjectWithTag(tagPlayer);
+        if (player)
         {
             GTAThirdPersonCharacter movementPlayer = 
-                gOthisPlayer.GetComponent<GTAThirdPersonCharacter>();
-            CharLife HealthPlayer = gOthisPlayer.GetComponent<CharLife>();
+                player.GetComponent<GTAThirdPersonCharacter>();
+            CharLife HealthPlayer = player.GetComponent<CharLife>();
             // Money and SuperHeroCoins have no case, so using them does nothing.
             switch (currentItem.CurrentTypeAction)
             {

@@ -26,14 +26,14 @@ public class ImageHighlighter : MonoBehaviour
     private void Update()
     {
         time += Time.unscaledDeltaTime;
-        float currentFrequency = Mathf.Repeat(time * frequency, amplitude);
+        float phase = Mathf.Repeat(time * frequency, amplitude);
 
 
         // The phase runs through [0, 2): alpha rises from 0 to 1, then falls back. With frequency
         // 2, one cycle takes 1 s.
-        float resultColor = (currentFrequency < amplitude / 2) ? currentFrequency * 2 / amplitude : 2 - currentFrequency * 2 / amplitude;
+        float alpha = (phase < amplitude / 2) ? phase * 2 / amplitude : 2 - phase * 2 / amplitude;
 
-        outline.effectColor = new Color(highlightColor.r, highlightColor.g, highlightColor.b, resultColor);
+        outline.effectColor = new Color(highlightColor.r, highlightColor.g, highlightColor.b, alpha);
     }
 
     /// <summary>

@@ -17,11 +17,11 @@ public class MainCharTransformToCar : MonoBehaviour
     {
         // The car keeps only the character's yaw, so it spawns upright even if the character is
         // tilted.
-        Transform _carObj= Instantiate(_car, transform.position , Quaternion.Euler(0f, transform.eulerAngles.y, 0f));
+        Transform carObj= Instantiate(_car, transform.position , Quaternion.Euler(0f, transform.eulerAngles.y, 0f));
         // The character is seated straight away and the returned controller is kept, so
         // FixedUpdate can tell when the character has left the car.
-        _carController = GetComponent<GTAThirdPersonCharacter>().SitInCar(_carObj, true);
-        _carTransform = _carObj;
+        _carController = GetComponent<GTAThirdPersonCharacter>().SitInCar(carObj, true);
+        _carTransform = carObj;
         Instantiate(_effectPrefub, this.transform.position, this.transform.rotation);
     }
 

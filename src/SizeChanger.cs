@@ -18,15 +18,15 @@ public class SizeChanger : MonoBehaviour
             time += Time.unscaledDeltaTime;
             // One cycle lasts 2 × targetSize seconds. With 1.5, it grows for 1.5 s and shrinks for
             // 1.5 s.
-            float resultSize = Mathf.Repeat(time, targetSize * 2);
-            if (resultSize < targetSize)
+            float cycleTime = Mathf.Repeat(time, targetSize * 2);
+            if (cycleTime < targetSize)
             {
-                currentSize = Mathf.Lerp(origSize, targetSize, resultSize / targetSize);
+                currentSize = Mathf.Lerp(origSize, targetSize, cycleTime / targetSize);
             }
             else
             {
-                resultSize = 2 * targetSize - resultSize;
-                currentSize = Mathf.Lerp(origSize, targetSize, resultSize / targetSize);
+                cycleTime = 2 * targetSize - cycleTime;
+                currentSize = Mathf.Lerp(origSize, targetSize, cycleTime / targetSize);
             }
 
 

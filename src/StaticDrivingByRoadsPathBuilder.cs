@@ -62,21 +62,21 @@ public class StaticDrivingByRoadsPathBuilder {
   //Получить случайную точку назначения для найденного напрвления движения
   public static Vector3 GetRandomTargetPosition(Vector3 center, Vector3 dirrection) {
     Vector3 startPoint = center;
-    Vector3 randomDirrection;
+    Vector3 randomPoint;
     //Нет начального направления
     if (dirrection == Vector3.zero) {
       // Получить рандомную точку в пределах 1 км от центра
-      randomDirrection = startPoint + new Vector3(Random.value - 0.5f, 0, Random.value - 0.5f).normalized * 1000;
+      randomPoint = startPoint + new Vector3(Random.value - 0.5f, 0, Random.value - 0.5f).normalized * 1000;
     }
     else {
-      randomDirrection = startPoint + dirrection.normalized * 1000;
+      randomPoint = startPoint + dirrection.normalized * 1000;
     }
 
     //Ближайшая точка к Edge навигационного меша
     NavMeshHit navMeshHit;
     // Area mask 8 is the only mask the path builder uses; if sampling fails, Vector3.zero comes
     // back as the target.
-    if (NavMesh.SamplePosition(randomDirrection, out navMeshHit, 1000f, 8)) {
+    if (NavMesh.SamplePosition(randomPoint, out navMeshHit, 1000f, 8)) {
       // Pushed 2 along the hit normal away from the mesh point.
       return navMeshHit.position + navMeshHit.normal * 2;
     }

@@ -193,9 +193,9 @@ public class TalkingWithNPC : MonoBehaviour
             actor = player.transform;
 
             var playerPosition = actor.transform.position;
-            foreach (Animator actor2 in _actors)
+            foreach (Animator actorAnimator in _actors)
             {
-                actor2.transform.LookAt(playerPosition);
+                actorAnimator.transform.LookAt(playerPosition);
             }
         }
         else

@@ -61,7 +61,7 @@ public class TreesLod : MonoBehaviour
     public float dist = 300;
     static Transform parent_obj;
 
-    float t1;
+    float timer;
     float intr = 0.3f;
     Transform[] trees;
     List<TreesBlock> blocks;
@@ -71,7 +71,7 @@ public class TreesLod : MonoBehaviour
         // The check interval grows with the unscaled dist, so dist 300 gives 1.8 s. The random
         // start offset staggers several instances.
         intr = 0.3f * (dist / 50);
-        t1 = intr * Random.value;
+        timer = intr * Random.value;
         parent_obj = new GameObject().transform;
         parent_obj.name = "TreesLod_" + transform.name;
         // Both sizes scale with lodBias. lodBias 2 turns 100 and 300 into 200 and 600.
@@ -103,13 +103,13 @@ public class TreesLod : MonoBehaviour
     {
         // Frames at least as long as the interval do not advance the timer.
         if (Time.deltaTime < intr)
-            t1 += Time.deltaTime;
-        if (t1 < intr)
+            timer += Time.deltaTime;
+        if (timer < intr)
             return;
         if (Camera.main == null)
             return;
 
-        t1 = 0;
+        timer = 0;
 
         foreach (var bl in blocks)
         {

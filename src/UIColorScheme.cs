@@ -177,11 +177,11 @@ public class UIColorScheme : MonoBehaviour {
     private string GetPathFromRoot(Transform trObject)
     {
         string path = trObject.name;
-        Transform currentOrientation = trObject.parent;
-        while ( currentOrientation != null )
+        Transform ancestor = trObject.parent;
+        while ( ancestor != null )
         {
-            path = currentOrientation.gameObject.name + "\\" + path;
-            currentOrientation = currentOrientation.parent;
+            path = ancestor.gameObject.name + "\\" + path;
+            ancestor = ancestor.parent;
         }
         return path;
     }
