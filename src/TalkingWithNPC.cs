@@ -192,7 +192,7 @@ public class TalkingWithNPC : MonoBehaviour
         {
             actor = player.transform;
 
-            var playerPosition = actor.transform.position;
+            var playerPosition = actor.position;
             foreach (Animator actorAnimator in _actors)
             {
                 actorAnimator.transform.LookAt(playerPosition);

@@ -180,7 +180,7 @@ public class UIColorScheme : MonoBehaviour {
         Transform ancestor = trObject.parent;
         while ( ancestor != null )
         {
-            path = ancestor.gameObject.name + "\\" + path;
+            path = ancestor.name + "\\" + path;
             ancestor = ancestor.parent;
         }
         return path;
